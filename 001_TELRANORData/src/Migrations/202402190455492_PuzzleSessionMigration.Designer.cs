@@ -1,0 +1,24 @@
+namespace TELRANOR.Data.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed partial class PuzzleSessionMigration : IMigrationMetadata {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(PuzzleSessionMigration));
+        
+        string IMigrationMetadata.Id {
+            get { return "202402190455492_PuzzleSessionMigration"; }
+        }
+        
+        string IMigrationMetadata.Source {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

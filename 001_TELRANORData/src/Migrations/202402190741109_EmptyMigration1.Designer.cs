@@ -1,0 +1,24 @@
+namespace TELRANOR.Data.Migrations {
+    using System.CodeDom.Compiler;
+    using System.Data.Entity.Infrastructure.Annotations;
+    using System.Data.Entity.Migrations;
+    using System.Data.Entity.Migrations.Infrastructure;
+    using System.Resources;
+    
+    [GeneratedCode("EntityFramework.Migrations", "6.4.4")]
+    public sealed partial class EmptyMigration1 : IMigrationMetadata {
+        private readonly ResourceManager Resources = new ResourceManager(typeof(EmptyMigration1));
+        
+        string IMigrationMetadata.Id {
+            get { return "202402190741109_EmptyMigration1"; }
+        }
+        
+        string IMigrationMetadata.Source {
+            get { return null; }
+        }
+        
+        string IMigrationMetadata.Target {
+            get { return Resources.GetString("Target"); }
+        }
+    }
+}

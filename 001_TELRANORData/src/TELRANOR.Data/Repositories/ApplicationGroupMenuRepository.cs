@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ApplicationGroupMenuRepository : RepositoryBase<ApplicationGroupMenu>, IApplicationGroupMenuRepository
+    {
+        public ApplicationGroupMenuRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ApplicationRoleGroupRepository : RepositoryBase<ApplicationRoleGroup>, IApplicationRoleGroupRepository
+    {
+        public ApplicationRoleGroupRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ApplicationRoleRepository : RepositoryBase<ApplicationRole>, IApplicationRoleRepository
+    {
+        public ApplicationRoleRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+
+        public IEnumerable<ApplicationRole> GetListRoleByGroupId(int groupId)
+        {
+            var ListGroup = DbContext.ApplicationRoles
+                .Join(DbContext.ApplicationRoleGroups,
+                    g => g.Id,
+                    ug => ug.RoleId,
+                    (g, ug) => new { g, ug })
+                .Where(h => h.ug.GroupId == groupId)
+                .Select(h => h.g);
+
+            return ListGroup;
+        }
+    }
+}

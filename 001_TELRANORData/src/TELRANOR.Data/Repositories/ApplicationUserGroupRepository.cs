@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ApplicationUserGroupRepository : RepositoryBase<ApplicationUserGroup>, IApplicationUserGroupRepository
+    {
+        public ApplicationUserGroupRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

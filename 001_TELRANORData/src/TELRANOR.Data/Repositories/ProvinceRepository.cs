@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ProvinceRepository : RepositoryBase<Province>, IProvinceRepository
+    {
+        public ProvinceRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class ScholasticRepository : RepositoryBase<Scholastic>, IScholasticRepository
+    {
+        public ScholasticRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class SchoolRepository : RepositoryBase<School>, ISchoolRepository
+    {
+        public SchoolRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

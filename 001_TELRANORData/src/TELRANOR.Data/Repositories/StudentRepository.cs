@@ -1,0 +1,37 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class StudentRepository : RepositoryBase<Student>, IStudentRepository
+    {
+        public StudentRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+
+        public IEnumerable<Student> GetByGrade(int grade)
+        {
+            var by = DbContext.StudentGrades.Where(g => g.GradeId == grade && g.Active == true);
+
+            List<int> listIdStudent = by.Select(x => x.StudentId).ToList();
+
+            var result = DbContext.Students.Where(g => listIdStudent.Contains(g.ID));
+
+            return result;
+        }
+
+        public IEnumerable<Student> GetByOtherGrade(int scholastic, int grade)
+        {
+            var by = DbContext.StudentGrades.Where(g =>  g.Active == true);
+
+            List<int> listIdStudent = by.Select(x => x.StudentId).ToList();
+
+            var result = DbContext.Students.Where(g => !listIdStudent.Contains(g.ID));
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class TopicRepository : RepositoryBase<Topic>, ITopicRepository
+    {
+        public TopicRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class UserCourseRepository : RepositoryBase<UserCourse>, IUserCourseRepository
+    {
+        public UserCourseRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class UserGradeGroupRepository : RepositoryBase<UserGradeGroup>, IUserGradeGroupRepository
+    {
+        public UserGradeGroupRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

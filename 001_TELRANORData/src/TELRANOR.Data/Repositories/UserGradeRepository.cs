@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class UserGradeRepository : RepositoryBase<UserGrade>, IUserGradeRepository
+    {
+        public UserGradeRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}

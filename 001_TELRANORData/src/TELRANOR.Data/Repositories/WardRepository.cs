@@ -1,0 +1,13 @@
+using TELRANOR.Data.Infrastructure;
+using GD.Model.Models;
+
+namespace TELRANOR.Data.Repositories
+{
+    public class WardRepository : RepositoryBase<Ward>, IWardRepository
+    {
+        public WardRepository(IDbFactory dbFactory)
+            : base(dbFactory)
+        {
+        }
+    }
+}
