@@ -1,4 +1,4 @@
-using GD.Model.Models;
+using TELRANOR.Model.Models;
 
 namespace TELRANOR.Data.Infrastructure
 {

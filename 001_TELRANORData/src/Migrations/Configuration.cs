@@ -2,7 +2,7 @@ using System.Data.Entity;
 using System.Data.Entity.Migrations;
 using Microsoft.AspNet.Identity;
 using Microsoft.AspNet.Identity.EntityFramework;
-using GD.Model.Models;
+using TELRANOR.Model.Models;
 
 namespace TELRANOR.Data.Migrations
 {

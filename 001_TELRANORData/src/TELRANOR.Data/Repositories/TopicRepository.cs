@@ -1,5 +1,5 @@
 using TELRANOR.Data.Infrastructure;
-using GD.Model.Models;
+using TELRANOR.Model.Models;
 
 namespace TELRANOR.Data.Repositories
 {

@@ -1,6 +1,6 @@
 using AutoMapper;
-using GD.Model.Models;
-using GD.Service;
+using TELRANOR.Model.Models;
+using TELRANOR.Service;
 using TELRANOR.Web.Infrastructure.Extensions;
 using TELRANOR.Web.Models;
 using System;

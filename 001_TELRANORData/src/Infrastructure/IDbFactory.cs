@@ -1,0 +1,9 @@
+using System;
+
+namespace TELRANOR.Data.Infrastructure
+{
+    public interface IDbFactory : IDisposable
+    {
+        GDDbContext Init();
+    }
+}

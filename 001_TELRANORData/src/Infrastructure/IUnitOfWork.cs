@@ -1,0 +1,7 @@
+namespace TELRANOR.Data.Infrastructure
+{
+    public interface IUnitOfWork
+    {
+        void Commit();
+    }
+}

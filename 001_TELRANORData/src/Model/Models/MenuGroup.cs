@@ -1,0 +1,16 @@
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using TELRANOR.Model.Abstract;
+
+namespace TELRANOR.Model.Models
+{
+    [Table("MenuGroups")]
+    public class MenuGroup : Auditable
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using TELRANOR.Model.Abstract;
+
+namespace TELRANOR.Model.Models
+{
+    [Table("Students")]
+    public class Student : Auditable
+    {
+        [Key]
+        [DatabaseGenerated(DatabaseGeneratedOption.Identity)]
+        public int ID { get; set; }
+
+        public string Code { get; set; }
+
+        public string FullName { get; set; }
+
+        public bool Male { get; set; }
+
+        public DateTime BirthDay { get; set; }
+
+        public string PhoneNumber { get; set; }
+
+        public int ProvinceId { get; set; }
+
+        public int DistrictId { get; set; }
+
+        public int WardId { get; set; }
+
+        public string Street { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace TELRANOR.Web.Models
+{
+    public class CourseViewModel
+    {
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+
+        public int GradeGroupId { get; set; }
+
+        public bool Active { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+namespace TELRANOR.Web.Models
+{
+    public class GradeGroupViewModel
+    {
+        public int ID { get; set; }
+
+        public string Name { get; set; }
+
+        public bool Active { get; set; }
+    }
+}
