@@ -102,10 +102,15 @@ case "${1:-}" in
         python3 - "$STATE-test.log" <<'PY'
 import re, sys
 text = open(sys.argv[1], encoding="utf-8", errors="replace").read()
+def last(label):
+    found = re.findall(r"^\s*" + label + r":\s+(\d+)\s*$", text, re.M)
+    return int(found[-1]) if found else 0
 m = re.findall(r"Failed:\s+(\d+),\s+Passed:\s+(\d+),\s+Skipped:\s+(\d+)", text)
 if m:
-    failed, passed, skipped = m[-1]
-    print(f"{passed} passed, {failed} failed, {skipped} skipped")
+    failed, passed, skipped = map(int, m[-1])
+else:
+    failed, passed, skipped = last("Failed"), last("Passed"), last("Skipped")
+print(f"{passed} passed, {failed} failed, {skipped} skipped")
 PY
         exit $rc
         ;;

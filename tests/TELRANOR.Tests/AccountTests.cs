@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Web.Mvc;
 using TELRANOR.Web;
 using TELRANOR.Web.Controllers;
@@ -17,7 +18,7 @@ namespace TELRANOR.Tests
             app.Dispose();
         }
 
-        private System.Threading.Tasks.Task<ActionResult> SignIn(string user, string password)
+        private Task<ActionResult> SignIn(string user, string password)
         {
             app.NewRequest("http://localhost/Account/SignIn");
             return app.Controller<AccountController>().SignIn(user, password);
@@ -30,7 +31,7 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async void SignIn_fills_the_session_binds_the_device_and_signs_the_user_in()
+        public async Task SignIn_fills_the_session_binds_the_device_and_signs_the_user_in()
         {
             var json = TestApp.Json(await SignIn(TestApp.AdminUser, TestApp.AdminPassword));
 
@@ -52,7 +53,7 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async void SignIn_from_another_device_is_refused()
+        public async Task SignIn_from_another_device_is_refused()
         {
             using (var db = app.Db())
             {
@@ -67,7 +68,7 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async void SignIn_refuses_unknown_users_and_wrong_passwords_and_locks_after_five_failures()
+        public async Task SignIn_refuses_unknown_users_and_wrong_passwords_and_locks_after_five_failures()
         {
             Assert.Equal("Tài khoản không tồn tại", (string)TestApp.Json(await SignIn("nobody", "x"))["message"]);
             for (var i = 0; i < 4; i++)
@@ -78,7 +79,7 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async void SignOut_clears_the_session_and_the_course_cookie()
+        public async Task SignOut_clears_the_session_and_the_course_cookie()
         {
             await SignIn(TestApp.AdminUser, TestApp.AdminPassword);
             app.NewRequest("http://localhost/Account/SignOut");
