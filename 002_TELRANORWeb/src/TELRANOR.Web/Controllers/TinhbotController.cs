@@ -5,7 +5,6 @@ using TELRANOR.Web.Models;
 using AutoMapper;
 using TELRANOR.Service;
 using TELRANOR.Model.Models;
-using TELRANOR.Web.Infrastructure.Extensions;
 
 namespace TELRANOR.Web.Controllers
 {
