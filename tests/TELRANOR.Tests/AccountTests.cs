@@ -38,7 +38,7 @@ namespace TELRANOR.Tests
             Assert.Equal(0, (int)json["status"]);
             Assert.Equal("Đăng nhập thành công", (string)json["message"]);
             Assert.Equal("QUẢN TRỊ HỆ THỐNG", SessionHelper.Information.FullName);
-            Assert.Contains(SessionHelper.MenuGlobal, x => x.Url == "/Permission");
+            Assert.Contains(SessionHelper.MenuGlobal, x => x.Url == "/Permission/Index");
             Assert.Contains(SessionHelper.MenuGroupGlobal, x => x.Name == "Hệ thống");
             Assert.True(app.Context.User.Identity.IsAuthenticated);
             Assert.Contains(app.Context.Response.Cookies.AllKeys, x => x.StartsWith(".AspNet.ApplicationCookie"));
