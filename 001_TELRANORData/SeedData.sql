@@ -78,7 +78,7 @@ INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,22);
 INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (23,'Nhập dữ liệu','/Import',5,'2024-01-01 00:00:00','system',1);
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,23);
 INSERT INTO "MenuGroups" ("ID","Name","CreateDate","CreateBy","Active") VALUES (6,'Trò chơi ô chữ','2024-01-01 00:00:00','system',1);
-INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (24,'Ô chữ','/PuzzleSession',6,'2024-01-01 00:00:00','system',1);
+INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (24,'Ô chữ','/PuzzleSession/Index',6,'2024-01-01 00:00:00','system',1);
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,24);
 INSERT INTO "MenuGroups" ("ID","Name","CreateDate","CreateBy","Active") VALUES (7,'Trợ lý AI','2024-01-01 00:00:00','system',1);
 INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (25,'Hỏi đáp AI','/Chat',7,'2024-01-01 00:00:00','system',1);
