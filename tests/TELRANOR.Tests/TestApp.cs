@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Security.Claims;
 using System.Security.Principal;
 using System.Web;
@@ -62,7 +63,7 @@ namespace TELRANOR.Tests
                     if (cookie.Expires == DateTime.MinValue || cookie.Expires > DateTime.Now) context.Request.Cookies.Set(new HttpCookie(name, cookie.Value));
                 }
                 foreach (string name in previous.Request.Cookies.AllKeys)
-                    if (context.Request.Cookies[name] == null && previous.Response.Cookies.Get(name) == null) context.Request.Cookies.Set(previous.Request.Cookies[name]);
+                    if (context.Request.Cookies[name] == null && !previous.Response.Cookies.AllKeys.Contains(name)) context.Request.Cookies.Set(previous.Request.Cookies[name]);
             }
             context.User = user ?? previous?.User ?? new GenericPrincipal(new GenericIdentity(""), new string[0]);
             HttpContext.Current = context;
