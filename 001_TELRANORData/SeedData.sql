@@ -114,3 +114,5 @@ INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Ac
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,39);
 INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (40,'Sóng âm trong chất rắn','/Songamchatran',8,'2024-01-01 00:00:00','system',1);
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,40);
+-- the school that grade groups belong to (no page keeps schools)
+INSERT INTO "Schools" ("ID","Name","ManageBy","CreateDate","CreateBy","Active") VALUES (1,'Trường THPT TELRANOR','Sở Giáo dục và Đào tạo','2024-01-01 00:00:00','system',1);

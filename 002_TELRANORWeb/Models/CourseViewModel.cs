@@ -1,9 +1,12 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace TELRANOR.Web.Models
 {
     public class CourseViewModel
     {
         public int ID { get; set; }
 
+        [Required]
         public string Name { get; set; }
 
         public int GradeGroupId { get; set; }

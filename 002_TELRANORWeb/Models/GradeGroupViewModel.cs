@@ -7,5 +7,9 @@ namespace TELRANOR.Web.Models
         public string Name { get; set; }
 
         public bool Active { get; set; }
+
+        public int Number { get; set; }
+
+        public int SchoolId { get; set; }
     }
 }

@@ -9,5 +9,11 @@ namespace TELRANOR.Web.Models
         public int GradeGroupId { get; set; }
 
         public bool Active { get; set; }
+
+        public string Prefix { get; set; }
+
+        public int Number { get; set; }
+
+        public int ScholasticId { get; set; }
     }
 }

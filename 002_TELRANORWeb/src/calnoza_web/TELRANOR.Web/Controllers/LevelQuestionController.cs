@@ -34,7 +34,7 @@ namespace TELRANOR.Web.Controllers
         public ActionResult GridLevelQuestionPartial(bool active)
         {
             var model = _levelQuestionService.GetAllByActive(active);
-            var typeQuestions = _typeQuestionService.GetAllByActive(active);
+            var typeQuestions = _typeQuestionService.GetAllByActive(true);
 
             ViewBag.TypeQuestion = typeQuestions.ToList();
 

@@ -38,7 +38,7 @@ namespace TELRANOR.Web.Controllers
             var provinces = _provinceService.GetAllByActive(true);
             ViewBag.Province = provinces.ToList();
 
-            var model = _mapper.Map<IEnumerable<Model.Models.District>, IEnumerable<DistrictViewModel>>(items);
+            var model = _mapper.Map<IEnumerable<TELRANOR.Model.Models.District>, IEnumerable<DistrictViewModel>>(items);
             return PartialView("GridDistrictPartial", model);
         }
 
@@ -69,7 +69,7 @@ namespace TELRANOR.Web.Controllers
                     return GridDistrictPartial(active);
                 }
 
-                var district = new Model.Models.District();
+                var district = new TELRANOR.Model.Models.District();
                 district.UpdateDistrict(districtViewModel);
                 district.CreateDate = DateTime.Now;
                 district.CreateBy = User.Identity.Name;

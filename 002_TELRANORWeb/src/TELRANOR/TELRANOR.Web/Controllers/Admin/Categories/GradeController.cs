@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.Mvc;
 using TELRANOR.Service;
 using TELRANOR.Model.Common;
-using DevExpress.Data;
 using TELRANOR.Model.Models;
 using TELRANOR.Web.Models;
 using TELRANOR.Web.Infrastructure.Extensions;

@@ -1,0 +1,10 @@
+namespace TELRANOR.Service
+{
+    public interface IScoreService
+    {
+    }
+
+    public class ScoreService : IScoreService
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace TELRANOR.Web.Models
+{
+    public class DistrictViewModel
+    {
+        public int ID { get; set; }
+
+        [Required]
+        public string Code { get; set; }
+
+        [Required]
+        public string Name { get; set; }
+
+        public int ProvinceId { get; set; }
+    }
+}
