@@ -46,7 +46,7 @@ namespace TELRANOR.Service
 
         public IEnumerable<ApplicationGroup> GetListGroupByUserId(string userId)
         {
-            return _applicationGroupRepository.GetListGroupByUserId(userId);
+            return _applicationGroupRepository.GetListGroupByUserId(userId).ToList();
         }
 
         public IEnumerable<ApplicationGroup> GetAll()

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TELRANOR.Data.Infrastructure;
 using TELRANOR.Data.Repositories;
 using TELRANOR.Model.Common;
@@ -107,7 +108,7 @@ namespace TELRANOR.Service
 
         public IEnumerable<ApplicationRole> GetListRoleByGroupId(int groupId)
         {
-            return _applicationRoleRepository.GetListRoleByGroupId(groupId);
+            return _applicationRoleRepository.GetListRoleByGroupId(groupId).ToList();
         }
 
         public bool AddRolesToGroup(IEnumerable<ApplicationRoleGroup> roleGroups, int groupId)

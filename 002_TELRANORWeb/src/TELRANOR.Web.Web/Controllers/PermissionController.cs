@@ -1453,7 +1453,7 @@ namespace TELRANOR.Web.Controllers
             {
                 var rs = new
                 {
-                    Status = 0,
+                    Status = -1,
                     Message = "Không tồn tại dữ liệu tài khoản hoặc thông tin"
                 };
                 return Json(rs, JsonRequestBehavior.AllowGet);
