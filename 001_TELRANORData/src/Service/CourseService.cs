@@ -22,17 +22,25 @@ namespace TELRANOR.Service
         Result Update(Course course);
 
         Result Delete(int id);
+
+        IEnumerable<Course> GetAllByGradeGroups(List<int> gradeGroups);
+
+        bool AddCoursesToUser(IEnumerable<UserCourse> userCourses, string userId);
+
+        bool ClearCoursesToUser(string userId);
     }
 
     public class CourseService : ICourseService
     {
         private readonly ICourseRepository _courseRepository;
         private readonly IUnitOfWork _unitOfWork;
+        private readonly IUserCourseRepository _userCourseRepository;
 
-        public CourseService(ICourseRepository courseRepository, IUnitOfWork unitOfWork)
+        public CourseService(ICourseRepository courseRepository, IUnitOfWork unitOfWork, IUserCourseRepository userCourseRepository)
         {
             _courseRepository = courseRepository;
             _unitOfWork = unitOfWork;
+            _userCourseRepository = userCourseRepository;
         }
 
         public IEnumerable<Course> GetListCourseByUserId(string userId)
@@ -94,6 +102,43 @@ namespace TELRANOR.Service
             catch (Exception ex)
             {
                 return new Result { Status = false, Notication = ex.Message };
+            }
+        }
+
+        public IEnumerable<Course> GetAllByGradeGroups(List<int> gradeGroups)
+        {
+            return _courseRepository.GetMulti(x => x.Active && gradeGroups.Contains(x.GradeGroupId));
+        }
+
+        public bool AddCoursesToUser(IEnumerable<UserCourse> userCourses, string userId)
+        {
+            try
+            {
+                _userCourseRepository.DeleteMulti(x => x.UserId == userId);
+                foreach (var item in userCourses)
+                {
+                    _userCourseRepository.Add(item);
+                }
+                _unitOfWork.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public bool ClearCoursesToUser(string userId)
+        {
+            try
+            {
+                _userCourseRepository.DeleteMulti(x => x.UserId == userId);
+                _unitOfWork.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
     }

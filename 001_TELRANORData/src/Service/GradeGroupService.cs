@@ -24,17 +24,23 @@ namespace TELRANOR.Service
         Result Update(GradeGroup gradeGroup);
 
         Result Delete(int id);
+
+        bool AddGradeGroupsToUser(IEnumerable<UserGradeGroup> userGradeGroups, string userId);
+
+        bool ClearGradeGroupsToUser(string userId);
     }
 
     public class GradeGroupService : IGradeGroupService
     {
         private readonly IGradeGroupRepository _gradeGroupRepository;
         private readonly IUnitOfWork _unitOfWork;
+        private readonly IUserGradeGroupRepository _userGradeGroupRepository;
 
-        public GradeGroupService(IGradeGroupRepository gradeGroupRepository, IUnitOfWork unitOfWork)
+        public GradeGroupService(IGradeGroupRepository gradeGroupRepository, IUnitOfWork unitOfWork, IUserGradeGroupRepository userGradeGroupRepository)
         {
             _gradeGroupRepository = gradeGroupRepository;
             _unitOfWork = unitOfWork;
+            _userGradeGroupRepository = userGradeGroupRepository;
         }
 
         public IEnumerable<GradeGroup> GetListGradeGroupUserId(string userId)
@@ -103,6 +109,38 @@ namespace TELRANOR.Service
             catch (Exception ex)
             {
                 return new Result { Status = false, Notication = ex.Message };
+            }
+        }
+
+        public bool AddGradeGroupsToUser(IEnumerable<UserGradeGroup> userGradeGroups, string userId)
+        {
+            try
+            {
+                _userGradeGroupRepository.DeleteMulti(x => x.UserId == userId);
+                foreach (var item in userGradeGroups)
+                {
+                    _userGradeGroupRepository.Add(item);
+                }
+                _unitOfWork.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public bool ClearGradeGroupsToUser(string userId)
+        {
+            try
+            {
+                _userGradeGroupRepository.DeleteMulti(x => x.UserId == userId);
+                _unitOfWork.Commit();
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
             }
         }
     }
