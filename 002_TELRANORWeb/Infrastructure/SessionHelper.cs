@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Web;
+using TELRANOR.Web.Common;
 using TELRANOR.Web.Models;
 
 namespace TELRANOR.Web
@@ -23,6 +24,18 @@ namespace TELRANOR.Web
         {
             get { return Get<List<MenuGroupViewModel>>("MenuGroupGlobal"); }
             set { Set("MenuGroupGlobal", value); }
+        }
+
+        public static List<ScoreViewModel> ScoreGlobal
+        {
+            get { return Get<List<ScoreViewModel>>("ScoreGlobal"); }
+            set { Set("ScoreGlobal", value); }
+        }
+
+        public static TitleScore TitleScore
+        {
+            get { return Get<TitleScore>("TitleScore"); }
+            set { Set("TitleScore", value); }
         }
 
         private static T Get<T>(string key) where T : class

@@ -8,6 +8,10 @@ namespace TELRANOR.Service
     public interface ICourseService
     {
         IEnumerable<Course> GetListCourseByUserId(string userId);
+
+        IEnumerable<Course> GetAllByActive(bool active);
+
+        IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId);
     }
 
     public class CourseService : ICourseService
@@ -24,6 +28,16 @@ namespace TELRANOR.Service
         public IEnumerable<Course> GetListCourseByUserId(string userId)
         {
             return _courseRepository.GetListCourseByUserId(userId);
+        }
+
+        public IEnumerable<Course> GetAllByActive(bool active)
+        {
+            return _courseRepository.GetMulti(x => x.Active == active);
+        }
+
+        public IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId)
+        {
+            return _courseRepository.GetMulti(x => x.Active && x.GradeGroupId == gradeGroupId);
         }
     }
 }

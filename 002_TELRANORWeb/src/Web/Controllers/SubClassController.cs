@@ -643,7 +643,6 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         private int ReadQuestionFromExcel(string fullPath, int scholastic, int grade, out string errorStudentImportData)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             using (ExcelPackage package = new ExcelPackage(new FileInfo(fullPath)))
             {
                 var sheet = package.Workbook.Worksheets[0];

@@ -322,27 +322,27 @@ namespace TELRANOR.Web.Controllers
         }
 
         [Authorize]
-        public ActionResult RemoveData(int id, bool active)
+        public ActionResult RemoveData(int id, bool active, int gradeid)
         {
             try
             {
                 Result result = _studentService.Delete(id);
                 if (result.Status)
                 {
-                    return this.GridStudentPartial(id, active);
+                    return this.GridStudentPartial(gradeid, active);
                 }
                 ViewData["EditError"] = result.Notication;
-                return this.GridStudentPartial(id, active);
+                return this.GridStudentPartial(gradeid, active);
             }
             catch (Exception ex)
             {
                 ViewData["EditError"] = ex.Message;
-                return this.GridStudentPartial(id, active);
+                return this.GridStudentPartial(gradeid, active);
             }
         }
 
         [Authorize]
-        public ActionResult ActiveData(int id, bool active)
+        public ActionResult ActiveData(int id, bool active, int gradeid)
         {
             try
             {
@@ -355,15 +355,15 @@ namespace TELRANOR.Web.Controllers
                 Result result = _studentService.Update(sutdent);
                 if (result.Status)
                 {
-                    return this.GridStudentPartial(id, active);
+                    return this.GridStudentPartial(gradeid, active);
                 }
                 ViewData["EditError"] = result.Notication;
-                return this.GridStudentPartial(id, active);
+                return this.GridStudentPartial(gradeid, active);
             }
             catch (Exception ex)
             {
                 ViewData["EditError"] = ex.Message;
-                return this.GridStudentPartial(id, active);
+                return this.GridStudentPartial(gradeid, active);
             }
         }
 
@@ -501,7 +501,7 @@ namespace TELRANOR.Web.Controllers
                 }
 
                 string name = "Lớp " + gradeGroupDID.Number + prefix;
-                IEnumerable<Grade> gradeS = _gradeService.GetByNameAndScholasticGradeGroup(name, scholastic, gradeGroup);
+                Grade gradeS = _gradeService.GetByNameAndScholasticGradeGroup(name, scholastic, gradeGroup);
 
                 if (gradeS != null)
                 {
@@ -641,7 +641,6 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         private int ReadQuestionFromExcel(string fullPath, int grade, out string errorStudentImportData)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             using (var excelPackage = new ExcelPackage(new FileInfo(fullPath)))
             {
                 var worksheet = excelPackage.Workbook.Worksheets[0];

@@ -1,0 +1,9 @@
+namespace TELRANOR.Web.Models
+{
+    public class DataReport
+    {
+        public string Name { get; set; }
+
+        public int Number { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace TELRANOR.Web.Models
+{
+    public class ObjectReportViewModel
+    {
+        public List<DataReport> Data { get; set; }
+    }
+}
