@@ -34,7 +34,7 @@ namespace TELRANOR.Data.Repositories
                     g => g.StudentId,
                     st => st.ID,
                     (g, st) => new { g, st })
-                .Where(h => h.g.ID == scholastic && h.g.Active == true && student.Contains(h.g.StudentId))
+                .Where(h => h.g.Grade.ScholasticId == scholastic && h.g.Active == true && student.Contains(h.g.StudentId))
                 .Select(h => h.st);
 
             return studentGrades;
