@@ -28,6 +28,8 @@ namespace TELRANOR.Service
         bool AddCoursesToUser(IEnumerable<UserCourse> userCourses, string userId);
 
         bool ClearCoursesToUser(string userId);
+
+        IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId);
     }
 
     public class CourseService : ICourseService
@@ -140,6 +142,11 @@ namespace TELRANOR.Service
             {
                 return false;
             }
+        }
+
+        public IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId)
+        {
+            return _courseRepository.GetMulti(x => x.Active && x.GradeGroupId == gradeGroupId);
         }
     }
 }

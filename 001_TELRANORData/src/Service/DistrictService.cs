@@ -22,6 +22,10 @@ namespace TELRANOR.Service
         Result Update(District district);
 
         Result Delete(int id);
+
+        IEnumerable<District> GetByProvince(int provinceId);
+
+        District GetByContainName(string name, int provinceId);
     }
 
     public class DistrictService : IDistrictService
@@ -95,6 +99,16 @@ namespace TELRANOR.Service
             {
                 return new Result { Status = false, Notication = ex.Message };
             }
+        }
+
+        public IEnumerable<District> GetByProvince(int provinceId)
+        {
+            return _districtRepository.GetMulti(x => x.Active && x.ProvinceId == provinceId);
+        }
+
+        public District GetByContainName(string name, int provinceId)
+        {
+            return _districtRepository.GetSingleByCondition(x => x.Active && x.ProvinceId == provinceId && x.Name.Contains(name));
         }
     }
 }

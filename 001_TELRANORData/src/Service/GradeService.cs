@@ -33,6 +33,10 @@ namespace TELRANOR.Service
         bool AddGradesToUser(IEnumerable<UserGrade> userGrades, string userId);
 
         bool ClearGradesToUser(string userId);
+
+        IEnumerable<Grade> GetAllByScholastic(int scholasticId);
+
+        Grade GetByScholasticAndGradeGroupNumber(int scholasticId, int gradeGroupId, int number, string prefix);
     }
 
     public class GradeService : IGradeService
@@ -171,6 +175,16 @@ namespace TELRANOR.Service
             {
                 return false;
             }
+        }
+
+        public IEnumerable<Grade> GetAllByScholastic(int scholasticId)
+        {
+            return _gradeRepository.GetMulti(x => x.Active && x.ScholasticId == scholasticId);
+        }
+
+        public Grade GetByScholasticAndGradeGroupNumber(int scholasticId, int gradeGroupId, int number, string prefix)
+        {
+            return _gradeRepository.GetSingleByCondition(x => x.ScholasticId == scholasticId && x.GradeGroupId == gradeGroupId && x.Number == number && x.Prefix == prefix);
         }
     }
 }

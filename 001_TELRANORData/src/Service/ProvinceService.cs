@@ -22,6 +22,8 @@ namespace TELRANOR.Service
         Result Update(Province province);
 
         Result Delete(int id);
+
+        Province GetByContainName(string name);
     }
 
     public class ProvinceService : IProvinceService
@@ -95,6 +97,11 @@ namespace TELRANOR.Service
             {
                 return new Result { Status = false, Notication = ex.Message };
             }
+        }
+
+        public Province GetByContainName(string name)
+        {
+            return _provinceRepository.GetSingleByCondition(x => x.Active && x.Name.Contains(name));
         }
     }
 }

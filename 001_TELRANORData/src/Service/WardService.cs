@@ -22,6 +22,10 @@ namespace TELRANOR.Service
         Result Update(Ward ward);
 
         Result Delete(int id);
+
+        IEnumerable<Ward> GetAllByDistrict(int districtId);
+
+        Ward GetByContainName(string name, int districtId);
     }
 
     public class WardService : IWardService
@@ -95,6 +99,16 @@ namespace TELRANOR.Service
             {
                 return new Result { Status = false, Notication = ex.Message };
             }
+        }
+
+        public IEnumerable<Ward> GetAllByDistrict(int districtId)
+        {
+            return _wardRepository.GetMulti(x => x.Active && x.DistrictId == districtId);
+        }
+
+        public Ward GetByContainName(string name, int districtId)
+        {
+            return _wardRepository.GetSingleByCondition(x => x.Active && x.DistrictId == districtId && x.Name.Contains(name));
         }
     }
 }
