@@ -5,6 +5,7 @@ using System.Web;
 using System.Web.Mvc;
 using Data.Utility;
 using TELRANOR.Model.Models;
+using TELRANOR.Model.Common;
 using TELRANOR.Service;
 using TELRANOR.Web.Models;
 using AutoMapper;
@@ -1467,7 +1468,7 @@ namespace TELRANOR.Web.Controllers
                                     foreach (var item in lstexamlevel)
                                     {
                                         int number_random = 0;
-                                        var question_vc = _questionService.GetAllByActiveAndCourseTopicLevel(true, 0, 1, item.LevelId).ToList();
+                                        var question_vc = _questionService.GetAllByActiveAndCourseTopicLevel(true, course, item.TopicId, item.LevelId).ToList();
                                         do
                                         {
                                             int index_vc = new Random().Next(0, question_vc.Count());

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using TELRANOR.Model.Models;
+using TELRANOR.Model.Common;
 using TELRANOR.Service;
 using TELRANOR.Web.Infrastructure.Core;
 using TELRANOR.Web.Models;
@@ -1154,7 +1155,6 @@ namespace TELRANOR.Web.Controllers
         // Import câu hỏi
         private int ReadQuestionFromExcel(string fullPath, int type, int course, int topic, out int numberAnswer, out string errorQuestionImportData)
         {
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;
             using (var package = new ExcelPackage(new FileInfo(fullPath)))
             {
                 ExcelWorksheet sheet = package.Workbook.Worksheets[0];
