@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TELRANOR.Data.Infrastructure;
 using TELRANOR.Data.Repositories;
 using TELRANOR.Model.Common;
@@ -30,6 +31,10 @@ namespace TELRANOR.Service
         bool ClearCoursesToUser(string userId);
 
         IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId);
+
+        IEnumerable<Course> GetAllByListID(List<int> ids);
+
+        IEnumerable<Course> GetAll();
     }
 
     public class CourseService : ICourseService
@@ -147,6 +152,16 @@ namespace TELRANOR.Service
         public IEnumerable<Course> GetListCourseByGradeGroups(int gradeGroupId)
         {
             return _courseRepository.GetMulti(x => x.Active && x.GradeGroupId == gradeGroupId);
+        }
+
+        public IEnumerable<Course> GetAllByListID(List<int> ids)
+        {
+            return _courseRepository.GetMulti(x => ids.Contains(x.ID)).ToList();
+        }
+
+        public IEnumerable<Course> GetAll()
+        {
+            return _courseRepository.GetAll().ToList();
         }
     }
 }

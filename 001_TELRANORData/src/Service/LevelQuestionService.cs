@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TELRANOR.Data.Infrastructure;
 using TELRANOR.Data.Repositories;
 using TELRANOR.Model.Common;
@@ -20,6 +21,8 @@ namespace TELRANOR.Service
         Result Update(LevelQuestion levelQuestion);
 
         Result Delete(int id);
+
+        IEnumerable<LevelQuestion> GetAllByType(bool active, int typeId);
     }
 
     public class LevelQuestionService : ILevelQuestionService
@@ -88,6 +91,11 @@ namespace TELRANOR.Service
             {
                 return new Result { Status = false, Notication = ex.Message };
             }
+        }
+
+        public IEnumerable<LevelQuestion> GetAllByType(bool active, int typeId)
+        {
+            return _levelQuestionRepository.GetMulti(x => x.Active == active && x.TypeId == typeId).OrderBy(x => x.DisplayOrder).ToList();
         }
     }
 }

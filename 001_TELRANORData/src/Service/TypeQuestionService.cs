@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using TELRANOR.Data.Infrastructure;
 using TELRANOR.Data.Repositories;
 using TELRANOR.Model.Common;
@@ -20,6 +21,8 @@ namespace TELRANOR.Service
         Result Update(TypeQuestion typeQuestion);
 
         Result Delete(int id);
+
+        IEnumerable<TypeQuestion> GetAllByChoiceAndActive(bool choice, bool active);
     }
 
     public class TypeQuestionService : ITypeQuestionService
@@ -88,6 +91,11 @@ namespace TELRANOR.Service
             {
                 return new Result { Status = false, Notication = ex.Message };
             }
+        }
+
+        public IEnumerable<TypeQuestion> GetAllByChoiceAndActive(bool choice, bool active)
+        {
+            return _typeQuestionRepository.GetMulti(x => x.Choice == choice && x.Active == active).ToList();
         }
     }
 }
