@@ -114,3 +114,18 @@ INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Ac
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,39);
 INSERT INTO "Menus" ("ID","Name","Url","MenuGroupId","CreateDate","CreateBy","Active") VALUES (40,'Sóng âm trong chất rắn','/Songamchatran',8,'2024-01-01 00:00:00','system',1);
 INSERT INTO "ApplicationGroupMenus" ("GroupId","MenuId") VALUES (1,40);
+
+-- book types (the lesson menu opens bookId=1; the zip import matches folder names), lesson-plan types (the zip import
+-- looks up "Kế hoạch bài dạy" and "Bài giảng điện tử"; uploads of type 1 refuse PowerPoint, of type 3 Word/PDF) and
+-- library types (their IDs are the TypeLibraryId values).
+INSERT INTO "TypeBooks" ("ID","Name") VALUES (1,'Kết nối tri thức với cuộc sống');
+INSERT INTO "TypeBooks" ("ID","Name") VALUES (2,'Chân trời sáng tạo');
+INSERT INTO "TypeBooks" ("ID","Name") VALUES (3,'Cánh diều');
+INSERT INTO "TypeLessonPlans" ("ID","Name") VALUES (1,'Kế hoạch bài dạy');
+INSERT INTO "TypeLessonPlans" ("ID","Name") VALUES (2,'Phiếu học tập');
+INSERT INTO "TypeLessonPlans" ("ID","Name") VALUES (3,'Bài giảng điện tử');
+INSERT INTO "TypeLibrarys" ("ID","Name") VALUES (1,'Video');
+INSERT INTO "TypeLibrarys" ("ID","Name") VALUES (2,'Hình ảnh');
+INSERT INTO "TypeLibrarys" ("ID","Name") VALUES (3,'Âm thanh');
+INSERT INTO "TypeLibrarys" ("ID","Name") VALUES (4,'PDF');
+INSERT INTO "TypeLibrarys" ("ID","Name") VALUES (7,'Tài liệu');

@@ -8,6 +8,8 @@ namespace TELRANOR.Service
     public interface ICourseService
     {
         IEnumerable<Course> GetListCourseByUserId(string userId);
+
+        IEnumerable<Course> GetAllByActive(bool active);
     }
 
     public class CourseService : ICourseService
@@ -24,6 +26,11 @@ namespace TELRANOR.Service
         public IEnumerable<Course> GetListCourseByUserId(string userId)
         {
             return _courseRepository.GetListCourseByUserId(userId);
+        }
+
+        public IEnumerable<Course> GetAllByActive(bool active)
+        {
+            return _courseRepository.GetMulti(x => x.Active == active);
         }
     }
 }

@@ -8,6 +8,7 @@ using TELRANOR.Web.Models;
 using TELRANOR.Web.Infrastructure.Extensions;
 using System.Web;
 using TELRANOR.Model.Models;
+using TELRANOR.Model.Common;
 using System.Linq;
 using System.Threading.Tasks;
 using AutoMapper;

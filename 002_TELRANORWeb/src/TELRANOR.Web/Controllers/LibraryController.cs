@@ -11,7 +11,6 @@ using Microsoft.AspNet.Identity.Owin;
 using AutoMapper;
 using TELRANOR.Model.Models;
 using System.Collections.Generic;
-using DevExpress.Utils.Extensions;
 using System.IO;
 using System.Threading.Tasks;
 using System.Diagnostics;

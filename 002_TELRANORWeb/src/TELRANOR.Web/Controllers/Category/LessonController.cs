@@ -3,7 +3,6 @@ using TELRANOR.Common;
 using TELRANOR.Model.Models;
 using TELRANOR.Service;
 using TELRANOR.Web.App_Start;
-using TELRANOR.Web.Hubs;
 using TELRANOR.Web.Infrastructure.Core;
 using TELRANOR.Web.Infrastructure.Extensions;
 using TELRANOR.Web.Models;
