@@ -25,12 +25,6 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public void Mono_runs_the_tests()
-        {
-            Assert.NotNull(Type.GetType("Mono.Runtime"));
-        }
-
-        [Fact]
         public async Task SignIn_fills_the_session_binds_the_device_and_signs_the_user_in()
         {
             var json = TestApp.Json(await SignIn(TestApp.AdminUser, TestApp.AdminPassword));
