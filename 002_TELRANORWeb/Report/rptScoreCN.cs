@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using DevExpress.XtraReports.UI;
 using TELRANOR.Web.Models;
 
@@ -16,36 +15,17 @@ namespace TELRANOR.Web.Report
             header.Controls.Add(new XRLabel { Text = manageBy });
             header.Controls.Add(new XRLabel { Text = school });
             header.Controls.Add(new XRLabel { Text = "BẢNG ĐIỂM CẢ NĂM - Môn: " + course + " - " + grade });
-            header.Controls.Add(Table(new[] { Row("STT", "Mã học sinh", "Họ và tên", "Ngày sinh", "TBM HK I", "TBM HK II", "TBM cả năm") }));
+            header.Controls.Add(ReportTable.Table(new[] { ReportTable.Row(Widths, "STT", "Mã học sinh", "Họ và tên", "Ngày sinh", "TBM HK I", "TBM HK II", "TBM cả năm") }));
             var rows = new List<XRTableRow>();
             for (var i = 0; i < data.Count; i++)
             {
                 var x = data[i];
-                rows.Add(Row((i + 1).ToString(), x.Code, x.FullName, x.BirthDay.ToString("dd/MM/yyyy"), P(x.PointDDGGK), P(x.PointDDGCK), P(x.PointDTBMHK)));
+                rows.Add(ReportTable.Row(Widths, (i + 1).ToString(), x.Code, x.FullName, x.BirthDay.ToString("dd/MM/yyyy"), ReportTable.Point(x.PointDDGGK), ReportTable.Point(x.PointDDGCK), ReportTable.Point(x.PointDTBMHK)));
             }
             var detail = new DetailBand();
-            detail.Controls.Add(Table(rows));
+            detail.Controls.Add(ReportTable.Table(rows));
             Bands.Add(header);
             Bands.Add(detail);
-        }
-
-        private static string P(decimal? point)
-        {
-            return point?.ToString("0.##", CultureInfo.InvariantCulture);
-        }
-
-        private static XRTableRow Row(params string[] texts)
-        {
-            var row = new XRTableRow();
-            for (var i = 0; i < texts.Length; i++) row.Cells.Add(new XRTableCell { Text = texts[i], WidthF = Widths[i] });
-            return row;
-        }
-
-        private static XRTable Table(IEnumerable<XRTableRow> rows)
-        {
-            var table = new XRTable();
-            table.Rows.AddRange(rows);
-            return table;
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using DevExpress.XtraReports.UI;
 using TELRANOR.Model.Models;
 using TELRANOR.Web.Models;
@@ -19,37 +18,18 @@ namespace TELRANOR.Web.Report
             header.Controls.Add(new XRLabel { Text = manageBy });
             header.Controls.Add(new XRLabel { Text = school });
             header.Controls.Add(new XRLabel { Text = "BẢNG ĐIỂM " + term + " - Môn: " + course + " - " + grade });
-            header.Controls.Add(Table(new[] { Row("STT", "Mã học sinh", "Họ và tên", "Ngày sinh", "TX1", "TX2", "TX3", "TX4", "TX5", "GK", "CK", "TBM") }));
+            header.Controls.Add(ReportTable.Table(new[] { ReportTable.Row(Widths, "STT", "Mã học sinh", "Họ và tên", "Ngày sinh", "TX1", "TX2", "TX3", "TX4", "TX5", "GK", "CK", "TBM") }));
             var rows = new List<XRTableRow>();
             for (var i = 0; i < data.Count; i++)
             {
                 var x = data[i];
-                rows.Add(Row((i + 1).ToString(), x.Code, x.FullName, x.BirthDay.ToString("dd/MM/yyyy"), P(x.PointDDGTXOne), P(x.PointDDGTXTwo),
-                    P(x.PointDDGTXThree), P(x.PointDDGTXFour), P(x.PointDDGTXFive), P(x.PointDDGGK), P(x.PointDDGCK), P(x.PointDTBMHK)));
+                rows.Add(ReportTable.Row(Widths, (i + 1).ToString(), x.Code, x.FullName, x.BirthDay.ToString("dd/MM/yyyy"), ReportTable.Point(x.PointDDGTXOne), ReportTable.Point(x.PointDDGTXTwo),
+                    ReportTable.Point(x.PointDDGTXThree), ReportTable.Point(x.PointDDGTXFour), ReportTable.Point(x.PointDDGTXFive), ReportTable.Point(x.PointDDGGK), ReportTable.Point(x.PointDDGCK), ReportTable.Point(x.PointDTBMHK)));
             }
             var detail = new DetailBand();
-            detail.Controls.Add(Table(rows));
+            detail.Controls.Add(ReportTable.Table(rows));
             Bands.Add(header);
             Bands.Add(detail);
-        }
-
-        private static string P(decimal? point)
-        {
-            return point?.ToString("0.##", CultureInfo.InvariantCulture);
-        }
-
-        private static XRTableRow Row(params string[] texts)
-        {
-            var row = new XRTableRow();
-            for (var i = 0; i < texts.Length; i++) row.Cells.Add(new XRTableCell { Text = texts[i], WidthF = Widths[i] });
-            return row;
-        }
-
-        private static XRTable Table(IEnumerable<XRTableRow> rows)
-        {
-            var table = new XRTable();
-            table.Rows.AddRange(rows);
-            return table;
         }
     }
 }
