@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
-using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -181,10 +179,6 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
         private int Import(string template, int type, object[][] rows, out int answers, out string errors)
         {
             var controller = Controller();
-            // the setting that web.config gives the site (EPPlus 4 counts worksheets from 1 otherwise)
-            var settings = ConfigurationManager.AppSettings;
-            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
-            settings["EPPlus:ExcelPackage.Compatibility.IsWorksheets1Based"] = "false";
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
             using (var package = new ExcelPackage(new FileInfo(Template(template))))
             {

@@ -33,12 +33,6 @@ namespace TELRANOR.Tests
                 db.SaveChanges();
             }
             app.SignInAs(TestApp.AdminUser);
-
-            // the web app's web.config makes EPPlus number worksheets from 0 (the import reads Worksheets[0]); the tests' ASP.NET
-            // configuration does not read a web.config, so the setting is put in it here
-            var settings = System.Configuration.ConfigurationManager.AppSettings;
-            typeof(System.Collections.Specialized.NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
-            settings["EPPlus:ExcelPackage.Compatibility.IsWorksheets1Based"] = "false";
         }
 
         public static T Controller<T>(TestApp app, string url = "http://localhost/") where T : Controller

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Security.Claims;
 using System.Security.Principal;
 using System.Web;
@@ -42,6 +45,10 @@ namespace TELRANOR.Tests
             Container = AutofacConfig.Build();
             DependencyResolver.SetResolver(new AutofacDependencyResolver(Container));
             NewRequest();
+            // the setting that the site's web.config gives EPPlus (it counts worksheets from 1 otherwise; the imports read Worksheets[0])
+            var settings = ConfigurationManager.AppSettings;
+            typeof(NameObjectCollectionBase).GetProperty("IsReadOnly", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(settings, false);
+            settings["EPPlus:ExcelPackage.Compatibility.IsWorksheets1Based"] = "false";
         }
 
         /// <summary>Starts a new request: a new HttpContext that keeps the Session and the cookies of the last one.</summary>
