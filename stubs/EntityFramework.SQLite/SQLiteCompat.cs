@@ -74,7 +74,7 @@ namespace System.Data.SQLite.Compat
         public void ScalarExecuted(DbCommand command, DbCommandInterceptionContext<object> interceptionContext) { }
     }
 
-    /// <summary>CHARINDEX(needle, haystack[, start]): 1-based, 0 when not found (string.Contains / IndexOf).</summary>
+    /// <summary>CHARINDEX(needle, haystack[, start]): 1-based, 0 when not found (string.Contains / IndexOf), ignoring case as NOCASE does.</summary>
     [SQLiteFunction(Name = "CHARINDEX", Arguments = -1, FuncType = FunctionType.Scalar)]
     public sealed class CharIndexFunction : SQLiteFunction
     {
@@ -85,20 +85,18 @@ namespace System.Data.SQLite.Compat
             var haystack = Convert.ToString(args[1]);
             var start = args.Length > 2 && !(args[2] is DBNull) ? Math.Max(Convert.ToInt32(args[2]) - 1, 0) : 0;
             if (start > haystack.Length) return 0L;
-            return (long)(haystack.IndexOf(needle, start, StringComparison.Ordinal) + 1);
+            return (long)(haystack.IndexOf(needle, start, StringComparison.OrdinalIgnoreCase) + 1);
         }
     }
 
-    /// <summary>REVERSE(s) (string.EndsWith).</summary>
-    [SQLiteFunction(Name = "REVERSE", Arguments = 1, FuncType = FunctionType.Scalar)]
-    public sealed class ReverseFunction : SQLiteFunction
+    /// <summary>NOCASE as SQL Server's usual collation compares: without regard to letter case, Vietnamese capitals
+    /// included (SQLite's own NOCASE folds ASCII only), but with regard to accents. It replaces the built-in one.</summary>
+    [SQLiteFunction(Name = "NOCASE", FuncType = FunctionType.Collation)]
+    public sealed class NoCaseCollation : SQLiteFunction
     {
-        public override object Invoke(object[] args)
+        public override int Compare(string param1, string param2)
         {
-            if (args[0] == null || args[0] is DBNull) return null;
-            var chars = Convert.ToString(args[0]).ToCharArray();
-            Array.Reverse(chars);
-            return new string(chars);
+            return string.Compare(param1, param2, StringComparison.OrdinalIgnoreCase);
         }
     }
 
@@ -113,7 +111,7 @@ namespace System.Data.SQLite.Compat
             {
                 if (registered) return;
                 SQLiteFunction.RegisterFunction(typeof(CharIndexFunction));
-                SQLiteFunction.RegisterFunction(typeof(ReverseFunction));
+                SQLiteFunction.RegisterFunction(typeof(NoCaseCollation));
                 registered = true;
             }
         }

@@ -126,6 +126,17 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
         }
 
         [Fact]
+        public void Search_and_the_duplicate_check_ignore_letter_case_but_not_accents()
+        {
+            var id = AddQuestion(app, "Đường tròn có mấy tâm?", 2, 1, "1:1", "2");
+
+            Assert.Equal(new[] { id }, Grid(Controller().GridLibraryQuestionPartial(true, 1, 0, false, "đường TRÒN")));
+            var twice = TestApp.Json(Controller().AddQuestion(1, 2, 2, 1, 0, 1, 0, "đường tròn có mấy TÂM?", "a", 1, "", 0, "", 0, "", 0, "", 0, "", 0, "", 0, "", 0));
+            Assert.Equal("Đã có câu hỏi cùng nội dung trong chủ đề này", (string)twice["mess"]);
+            AddQuestion(app, "Đường tròn có mấy tam?", 2, 1, "1:1", "2");
+        }
+
+        [Fact]
         public void A_question_is_viewed_and_edited()
         {
             var id = AddQuestion(app, "Một cộng một?", 2, 1, "2:1", "3");
