@@ -175,6 +175,31 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
+        public void Deleting_an_exam_set_removes_its_structure_essays_and_tests_but_not_another_sets()
+        {
+            var exam = ExamWithStructure();
+            Controller().AddExam(exam, 1, null, "Kiểm tra", 1, 45, "Trắc nghiệm", 7, 3);
+            var other = NewExam();
+            Controller().EditModesAddNewExamLevelPartial(2, other, 1, 1, 1, 0, 0, 0, 0, 0, 0);
+            Controller().AddExam(other, 1, null, "Khác", 1, 45, "Trắc nghiệm", 10, 0);
+            int only;
+            using (var db = app.Db()) only = db.Questions.Single(x => x.LevelId == 2).ID;
+
+            Controller().RemoveDataExam(exam, 1, true, false);
+            using (var db = app.Db())
+            {
+                Assert.Equal(new[] { other }, db.Exams.Select(x => x.ID));
+                Assert.False(db.ExamLevels.Any(x => x.ExamId == exam) || db.QuestionEssays.Any() || db.ExamTests.Any(x => x.ExamId == exam));
+                var tests = db.ExamTests.Where(x => x.ExamId == other).Select(x => x.TestId).ToList();
+                Assert.Equal(tests.OrderBy(x => x), db.Tests.Select(x => x.ID).OrderBy(x => x));
+                Assert.Equal(tests.Count, db.TestQuestions.Count());
+            }
+            app.NewRequest();
+            app.Controller<QuestionController>().RemoveDataLibraryQuestion(only, 1, true, false, 0, null);
+            using (var db = app.Db()) Assert.Null(db.Questions.Find(only));
+        }
+
+        [Fact]
         public void A_test_is_previewed_printed_and_exported_with_its_answers_and_answer_sheet()
         {
             var exam = ExamWithStructure();

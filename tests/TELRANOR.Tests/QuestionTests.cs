@@ -97,8 +97,12 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
 
             Controller().EditModesDeleteLibraryQuestionPartial(new QuestionViewModel { ID = q1 }, true, 1, false, 0, null);
             using (var db = app.Db()) Assert.False(db.Questions.Find(q1).Active);
+            app.NewRequest();
+            Assert.Equal(new[] { q2 }, Grid(app.Controller<ExamController>().LoadLibraryQuestion(1, 0, 0)));
             Controller().ActiveDataLibraryQuestion(q1, 1, true, false, 0, null);
             using (var db = app.Db()) Assert.True(db.Questions.Find(q1).Active);
+            app.NewRequest();
+            Assert.Equal(new[] { q1, q2 }, Grid(app.Controller<ExamController>().LoadLibraryQuestion(1, 0, 0)));
 
             Assert.Equal(new[] { q2 }, Grid(Controller().RemoveDataLibraryQuestion(q1, 1, true, false, 0, null)));
             using (var db = app.Db()) Assert.False(db.Answers.Any(x => x.QuestionId == q1));

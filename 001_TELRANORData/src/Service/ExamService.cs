@@ -47,12 +47,16 @@ namespace TELRANOR.Service
     {
         private readonly IExamRepository _examRepository;
         private readonly IExamLevelRepository _examLevelRepository;
+        private readonly IQuestionEssayRepository _questionEssayRepository;
+        private readonly ITestService _testService;
         private readonly IUnitOfWork _unitOfWork;
 
-        public ExamService(IExamRepository examRepository, IExamLevelRepository examLevelRepository, IUnitOfWork unitOfWork)
+        public ExamService(IExamRepository examRepository, IExamLevelRepository examLevelRepository, IQuestionEssayRepository questionEssayRepository, ITestService testService, IUnitOfWork unitOfWork)
         {
             _examRepository = examRepository;
             _examLevelRepository = examLevelRepository;
+            _questionEssayRepository = questionEssayRepository;
+            _testService = testService;
             _unitOfWork = unitOfWork;
         }
 
@@ -112,10 +116,15 @@ namespace TELRANOR.Service
             }
         }
 
+        // xóa bộ đề cùng các đề con, cơ cấu đề và câu hỏi tự luận của nó
         public Result Delete(int id)
         {
             try
             {
+                if (!_testService.ClearAllTestByExam(id))
+                    return new Result { Status = false, Notication = "Xóa đề con của bộ đề không thành công" };
+                _examLevelRepository.DeleteMulti(x => x.ExamId == id);
+                _questionEssayRepository.DeleteMulti(x => x.ExamId == id);
                 _examRepository.Delete(id);
                 _unitOfWork.Commit();
                 return new Result { Status = true, ID = id, Notication = "Xóa thành công" };

@@ -905,13 +905,13 @@ namespace TELRANOR.Web.Controllers
 
                 if (by == 0)
                 {
-                    var question = _questionService.GetAllByActiveAndCourseTopic(course, topic).ToList();
+                    var question = _questionService.GetAllByActiveAndCourseTopic(course, topic).Where(x => x.Active).ToList();
                     var questionviewmodel = _mapper.Map<IEnumerable<Question>, IEnumerable<QuestionViewModel>>(question);
                     return PartialView("ContentLibraryQuestionPartital", questionviewmodel.ToList());
                 }
                 else
                 {
-                    var question = _questionService.GetUserByActiveAndCourseTopic(course, topic,User.Identity.Name).ToList();
+                    var question = _questionService.GetUserByActiveAndCourseTopic(course, topic,User.Identity.Name).Where(x => x.Active).ToList();
                     var questionviewmodel = _mapper.Map<IEnumerable<Question>, IEnumerable<QuestionViewModel>>(question);
                     return PartialView("ContentLibraryQuestionPartital", questionviewmodel.ToList());
                 }
