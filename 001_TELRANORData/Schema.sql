@@ -37,22 +37,6 @@ CREATE TABLE IF NOT EXISTS AspNetUserRoles (
     PRIMARY KEY (UserId, RoleId)
 );
 CREATE INDEX IF NOT EXISTS IX_AspNetUserRoles_RoleId ON AspNetUserRoles (RoleId);
-
-CREATE TABLE IF NOT EXISTS AspNetUserClaims (
-    Id         INTEGER NOT NULL PRIMARY KEY AUTOINCREMENT,
-    UserId     TEXT    NOT NULL REFERENCES AspNetUsers (Id) ON DELETE CASCADE,
-    ClaimType  TEXT    NULL,
-    ClaimValue TEXT    NULL
-);
-CREATE INDEX IF NOT EXISTS IX_AspNetUserClaims_UserId ON AspNetUserClaims (UserId);
-
-CREATE TABLE IF NOT EXISTS AspNetUserLogins (
-    LoginProvider TEXT NOT NULL,
-    ProviderKey   TEXT NOT NULL,
-    UserId        TEXT NOT NULL REFERENCES AspNetUsers (Id) ON DELETE CASCADE,
-    PRIMARY KEY (LoginProvider, ProviderKey, UserId)
-);
-CREATE INDEX IF NOT EXISTS IX_AspNetUserLogins_UserId ON AspNetUserLogins (UserId);
 -- end of Identity tables
 
 -- Entity tables

@@ -16,14 +16,6 @@ namespace Microsoft.AspNet.Identity
 
     public interface IUser : IUser<string> { }
 
-    public interface IRole<out TKey>
-    {
-        TKey Id { get; }
-        string Name { get; set; }
-    }
-
-    public interface IRole : IRole<string> { }
-
     public interface IUserStore<TUser, in TKey> : IDisposable where TUser : class, IUser<TKey>
     {
         Task CreateAsync(TUser user);
@@ -104,7 +96,6 @@ namespace Microsoft.AspNet.Identity
     {
         public const string ApplicationCookie = "ApplicationCookie";
         public const string ExternalCookie = "ExternalCookie";
-        public const string TwoFactorCookie = "TwoFactorCookie";
     }
 
     public static class IdentityExtensions
@@ -114,14 +105,6 @@ namespace Microsoft.AspNet.Identity
             if (identity == null) throw new ArgumentNullException("identity");
             var claims = identity as ClaimsIdentity;
             var claim = claims == null ? null : claims.FindFirst(ClaimTypes.NameIdentifier);
-            return claim == null ? null : claim.Value;
-        }
-
-        public static string GetUserName(this IIdentity identity)
-        {
-            if (identity == null) throw new ArgumentNullException("identity");
-            var claims = identity as ClaimsIdentity;
-            var claim = claims == null ? null : claims.FindFirst(ClaimTypes.Name);
             return claim == null ? null : claim.Value;
         }
     }

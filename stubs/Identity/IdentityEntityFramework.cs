@@ -15,11 +15,7 @@ namespace Microsoft.AspNet.Identity.EntityFramework
         {
             Id = Guid.NewGuid().ToString();
             Roles = new List<IdentityUserRole>();
-            Claims = new List<IdentityUserClaim>();
-            Logins = new List<IdentityUserLogin>();
         }
-
-        public IdentityUser(string userName) : this() { UserName = userName; }
 
         public virtual string Id { get; set; }
         public virtual string UserName { get; set; }
@@ -34,19 +30,15 @@ namespace Microsoft.AspNet.Identity.EntityFramework
         public virtual bool LockoutEnabled { get; set; }
         public virtual int AccessFailedCount { get; set; }
         public virtual ICollection<IdentityUserRole> Roles { get; private set; }
-        public virtual ICollection<IdentityUserClaim> Claims { get; private set; }
-        public virtual ICollection<IdentityUserLogin> Logins { get; private set; }
     }
 
-    public class IdentityRole : IRole<string>
+    public class IdentityRole
     {
         public IdentityRole()
         {
             Id = Guid.NewGuid().ToString();
             Users = new List<IdentityUserRole>();
         }
-
-        public IdentityRole(string roleName) : this() { Name = roleName; }
 
         public string Id { get; set; }
         public string Name { get; set; }
@@ -59,23 +51,8 @@ namespace Microsoft.AspNet.Identity.EntityFramework
         public virtual string RoleId { get; set; }
     }
 
-    public class IdentityUserClaim
-    {
-        public virtual int Id { get; set; }
-        public virtual string UserId { get; set; }
-        public virtual string ClaimType { get; set; }
-        public virtual string ClaimValue { get; set; }
-    }
-
-    public class IdentityUserLogin
-    {
-        public virtual string LoginProvider { get; set; }
-        public virtual string ProviderKey { get; set; }
-        public virtual string UserId { get; set; }
-    }
-
     /// <summary>Maps the users (AspNetUsers), roles (AspNetRoles; a TPH table when a role subclass has a set),
-    /// user-roles, claims and logins.</summary>
+    /// and user-roles.</summary>
     public class IdentityDbContext<TUser> : DbContext where TUser : IdentityUser
     {
         public IdentityDbContext() : this("DefaultConnection") { }
@@ -92,14 +69,10 @@ namespace Microsoft.AspNet.Identity.EntityFramework
             var user = modelBuilder.Entity<TUser>().ToTable("AspNetUsers");
             user.HasKey(u => u.Id);
             user.HasMany(u => u.Roles).WithRequired().HasForeignKey(ur => ur.UserId);
-            user.HasMany(u => u.Claims).WithRequired().HasForeignKey(uc => uc.UserId);
-            user.HasMany(u => u.Logins).WithRequired().HasForeignKey(ul => ul.UserId);
             user.Property(u => u.UserName).IsRequired().HasMaxLength(256);
             user.Property(u => u.Email).HasMaxLength(256);
 
             modelBuilder.Entity<IdentityUserRole>().HasKey(r => new { r.UserId, r.RoleId }).ToTable("AspNetUserRoles");
-            modelBuilder.Entity<IdentityUserLogin>().HasKey(l => new { l.LoginProvider, l.ProviderKey, l.UserId }).ToTable("AspNetUserLogins");
-            modelBuilder.Entity<IdentityUserClaim>().HasKey(c => c.Id).ToTable("AspNetUserClaims");
 
             var role = modelBuilder.Entity<IdentityRole>().ToTable("AspNetRoles");
             role.HasKey(r => r.Id);

@@ -17,7 +17,6 @@ namespace Microsoft.AspNet.Identity.Owin
     {
         Success,
         LockedOut,
-        RequiresVerification,
         Failure
     }
 
@@ -33,12 +32,6 @@ namespace Microsoft.AspNet.Identity.Owin
         {
             if (context == null) throw new ArgumentNullException("context");
             return context.Get<T>(KeyFor(typeof(T)));
-        }
-
-        public static IOwinContext Set<T>(this IOwinContext context, T value)
-        {
-            if (context == null) throw new ArgumentNullException("context");
-            return context.Set(KeyFor(typeof(T)), value);
         }
 
         public static TManager GetUserManager<TManager>(this IOwinContext context)
@@ -73,7 +66,7 @@ namespace Microsoft.AspNet.Identity.Owin
         public virtual async Task SignInAsync(TUser user, bool isPersistent, bool rememberBrowser)
         {
             var identity = await CreateUserIdentityAsync(user);
-            AuthenticationManager.SignOut(DefaultAuthenticationTypes.ExternalCookie, DefaultAuthenticationTypes.TwoFactorCookie);
+            AuthenticationManager.SignOut(DefaultAuthenticationTypes.ExternalCookie);
             AuthenticationManager.SignIn(new AuthenticationProperties { IsPersistent = isPersistent }, identity);
         }
 
@@ -173,18 +166,6 @@ namespace Owin
             OwinAppState.FactoriesOf(app)[OwinContextExtensions.KeyFor(typeof(T))] =
                 context => createCallback(new IdentityFactoryOptions<T>(), context);
             return app;
-        }
-
-        public static void UseExternalSignInCookie(this IAppBuilder app, string externalAuthenticationType)
-        {
-            if (app == null) throw new ArgumentNullException("app");
-            app.UseCookieAuthentication(new CookieAuthenticationOptions
-            {
-                AuthenticationType = externalAuthenticationType,
-                AuthenticationMode = AuthenticationMode.Passive,
-                CookieName = ".AspNet." + externalAuthenticationType,
-                ExpireTimeSpan = TimeSpan.FromMinutes(5)
-            });
         }
     }
 }

@@ -9,8 +9,7 @@ namespace Microsoft.AspNet.Identity
     public enum PasswordVerificationResult
     {
         Failed = 0,
-        Success = 1,
-        SuccessRehashNeeded = 2
+        Success = 1
     }
 
     public interface IPasswordHasher

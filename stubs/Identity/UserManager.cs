@@ -209,13 +209,6 @@ namespace Microsoft.AspNet.Identity
             return await GetUserRoleStore().GetRolesAsync(user);
         }
 
-        public virtual async Task<bool> IsInRoleAsync(TKey userId, string role)
-        {
-            ThrowIfDisposed();
-            var user = await FindOrThrowAsync(userId);
-            return await GetUserRoleStore().IsInRoleAsync(user, role);
-        }
-
         public virtual async Task<IdentityResult> AddToRoleAsync(TKey userId, string role)
         {
             ThrowIfDisposed();
@@ -248,13 +241,6 @@ namespace Microsoft.AspNet.Identity
             return await store.GetLockoutEndDateAsync(user) >= DateTimeOffset.UtcNow;
         }
 
-        public virtual async Task<bool> GetLockoutEnabledAsync(TKey userId)
-        {
-            ThrowIfDisposed();
-            var user = await FindOrThrowAsync(userId);
-            return await GetUserLockoutStore().GetLockoutEnabledAsync(user);
-        }
-
         public virtual async Task<IdentityResult> SetLockoutEnabledAsync(TKey userId, bool enabled)
         {
             ThrowIfDisposed();
@@ -262,13 +248,6 @@ namespace Microsoft.AspNet.Identity
             var user = await FindOrThrowAsync(userId);
             await store.SetLockoutEnabledAsync(user, enabled);
             return await UpdateAsync(user);
-        }
-
-        public virtual async Task<DateTimeOffset> GetLockoutEndDateAsync(TKey userId)
-        {
-            ThrowIfDisposed();
-            var user = await FindOrThrowAsync(userId);
-            return await GetUserLockoutStore().GetLockoutEndDateAsync(user);
         }
 
         public virtual async Task<IdentityResult> SetLockoutEndDateAsync(TKey userId, DateTimeOffset lockoutEnd)

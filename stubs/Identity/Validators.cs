@@ -2,7 +2,6 @@
 // user and password validation.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -78,10 +77,6 @@ namespace Microsoft.AspNet.Identity
     public class PasswordValidator : IIdentityValidator<string>
     {
         public int RequiredLength { get; set; }
-        public bool RequireNonLetterOrDigit { get; set; }
-        public bool RequireDigit { get; set; }
-        public bool RequireLowercase { get; set; }
-        public bool RequireUppercase { get; set; }
 
         public virtual Task<IdentityResult> ValidateAsync(string item)
         {
@@ -89,14 +84,6 @@ namespace Microsoft.AspNet.Identity
             var errors = new List<string>();
             if (string.IsNullOrWhiteSpace(item) || item.Length < RequiredLength)
                 errors.Add(string.Format("Passwords must be at least {0} characters.", RequiredLength));
-            if (RequireNonLetterOrDigit && item.All(char.IsLetterOrDigit))
-                errors.Add("Passwords must have at least one non letter or digit character.");
-            if (RequireDigit && !item.Any(char.IsDigit))
-                errors.Add("Passwords must have at least one digit ('0'-'9').");
-            if (RequireLowercase && !item.Any(char.IsLower))
-                errors.Add("Passwords must have at least one lowercase ('a'-'z').");
-            if (RequireUppercase && !item.Any(char.IsUpper))
-                errors.Add("Passwords must have at least one uppercase ('A'-'Z').");
             return Task.FromResult(errors.Count == 0 ? IdentityResult.Success : IdentityResult.Failed(string.Join(" ", errors)));
         }
     }

@@ -1,8 +1,7 @@
 // Stand-in for the NuGet package Microsoft.Owin.Security.Cookies (not served here) for TELRANOR:
 // the sign-in cookie. The ticket (claims + issue/expiry times) is serialized, deflated and protected with
 // System.Web.Security.MachineKey.Encode(..., MachineKeyProtection.All) (encrypted and signed with the
-// application's machine key); a changed cookie fails Decode and is ignored. Values longer than one cookie
-// are split into "<name>C1".."<name>CN" with "chunks:N" in the main cookie.
+// application's machine key); a changed cookie fails Decode and is ignored.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -90,14 +89,12 @@ namespace Microsoft.Owin.Security.Cookies
     /// <summary>Reads, writes and deletes the authentication cookie of one CookieAuthenticationOptions.</summary>
     internal static class CookieAuthenticationHandler
     {
-        private const int ChunkSize = 4000;
-        private const string ChunkPrefix = "chunks:";
         internal const string WrittenKeyPrefix = "telranor.cookieWritten:";
 
         internal static AuthenticationTicket Read(OwinContext owin, CookieAuthenticationOptions options)
         {
-            var value = GetValue(owin.HttpContext.Request, options.CookieName);
-            return string.IsNullOrEmpty(value) ? null : TicketDataFormat.Unprotect(value, options.AuthenticationType);
+            var cookie = owin.HttpContext.Request.Cookies[options.CookieName];
+            return cookie == null || string.IsNullOrEmpty(cookie.Value) ? null : TicketDataFormat.Unprotect(cookie.Value, options.AuthenticationType);
         }
 
         internal static bool HasCookie(OwinContext owin, CookieAuthenticationOptions options)
@@ -112,38 +109,17 @@ namespace Microsoft.Owin.Security.Cookies
             if (ticket.Properties.ExpiresUtc == null) ticket.Properties.ExpiresUtc = now.Add(options.ExpireTimeSpan);
             var value = TicketDataFormat.Protect(ticket, options.AuthenticationType);
             DateTime? expires = ticket.Properties.IsPersistent ? ticket.Properties.ExpiresUtc.Value.UtcDateTime : (DateTime?)null;
-
-            var response = owin.HttpContext.Response;
-            var name = options.CookieName;
-            var oldChunks = ChunkCount(owin, name);
-            if (value.Length <= ChunkSize)
-            {
-                response.Cookies.Set(NewCookie(owin, name, value, expires));
-                ExpireChunks(owin, name, 1, oldChunks);
-            }
-            else
-            {
-                var count = (value.Length + ChunkSize - 1) / ChunkSize;
-                response.Cookies.Set(NewCookie(owin, name, ChunkPrefix + count, expires));
-                for (var i = 1; i <= count; i++)
-                {
-                    var part = value.Substring((i - 1) * ChunkSize, Math.Min(ChunkSize, value.Length - (i - 1) * ChunkSize));
-                    response.Cookies.Set(NewCookie(owin, name + "C" + i, part, expires));
-                }
-                ExpireChunks(owin, name, count + 1, oldChunks);
-            }
+            owin.HttpContext.Response.Cookies.Set(NewCookie(owin, options.CookieName, value, expires));
             owin.Environment[WrittenKeyPrefix + options.AuthenticationType] = true;
         }
 
         internal static void Delete(OwinContext owin, CookieAuthenticationOptions options)
         {
             var name = options.CookieName;
-            var oldChunks = ChunkCount(owin, name);
             var request = owin.HttpContext.Request;
             var response = owin.HttpContext.Response;
             if (request.Cookies[name] != null || response.Cookies.AllKeys.Contains(name))
                 response.Cookies.Set(NewCookie(owin, name, string.Empty, DateTime.UtcNow.AddYears(-1)));
-            ExpireChunks(owin, name, 1, oldChunks);
             owin.Environment[WrittenKeyPrefix + options.AuthenticationType] = true;
         }
 
@@ -153,44 +129,6 @@ namespace Microsoft.Owin.Security.Cookies
             try { cookie.Secure = owin.HttpContext.Request.IsSecureConnection; } catch (Exception) { }
             if (expires.HasValue) cookie.Expires = expires.Value;
             return cookie;
-        }
-
-        private static int ChunkCount(OwinContext owin, string name)
-        {
-            var count = 0;
-            foreach (var cookies in new[] { owin.HttpContext.Request.Cookies, owin.HttpContext.Response.Cookies })
-            {
-                var cookie = cookies.AllKeys.Contains(name) ? cookies[name] : null;
-                int n;
-                if (cookie != null && cookie.Value != null && cookie.Value.StartsWith(ChunkPrefix, StringComparison.Ordinal)
-                    && int.TryParse(cookie.Value.Substring(ChunkPrefix.Length), out n))
-                    count = Math.Max(count, n);
-            }
-            return count;
-        }
-
-        private static void ExpireChunks(OwinContext owin, string name, int from, int to)
-        {
-            for (var i = from; i <= to; i++)
-                owin.HttpContext.Response.Cookies.Set(NewCookie(owin, name + "C" + i, string.Empty, DateTime.UtcNow.AddYears(-1)));
-        }
-
-        private static string GetValue(HttpRequestBase request, string name)
-        {
-            var cookie = request.Cookies[name];
-            if (cookie == null || string.IsNullOrEmpty(cookie.Value)) return null;
-            var value = cookie.Value;
-            int count;
-            if (!value.StartsWith(ChunkPrefix, StringComparison.Ordinal) || !int.TryParse(value.Substring(ChunkPrefix.Length), out count))
-                return value;
-            var parts = new string[count];
-            for (var i = 1; i <= count; i++)
-            {
-                var chunk = request.Cookies[name + "C" + i];
-                if (chunk == null || string.IsNullOrEmpty(chunk.Value)) return null;
-                parts[i - 1] = chunk.Value;
-            }
-            return string.Concat(parts);
         }
     }
 

@@ -50,7 +50,6 @@ namespace Microsoft.Owin
 
         public string Value { get { return value; } }
         public bool HasValue { get { return !string.IsNullOrEmpty(value); } }
-        public override string ToString() { return value ?? string.Empty; }
     }
 
     public interface IOwinContext
@@ -58,7 +57,6 @@ namespace Microsoft.Owin
         IAuthenticationManager Authentication { get; }
         IDictionary<string, object> Environment { get; }
         T Get<T>(string key);
-        IOwinContext Set<T>(string key, T value);
     }
 
     /// <summary>One per request (kept in HttpContext.Items). Objects registered with CreatePerOwinContext are
@@ -91,12 +89,6 @@ namespace Microsoft.Owin
             var disposable = value as IDisposable;
             if (disposable != null) created.Add(disposable);
             return (T)value;
-        }
-
-        public IOwinContext Set<T>(string key, T value)
-        {
-            environment[key] = value;
-            return this;
         }
 
         public void Dispose()

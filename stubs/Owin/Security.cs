@@ -41,7 +41,6 @@ namespace Microsoft.Owin.Security
 
     public interface IAuthenticationManager
     {
-        ClaimsPrincipal User { get; set; }
         void SignIn(AuthenticationProperties properties, params ClaimsIdentity[] identities);
         void SignOut(params string[] authenticationTypes);
     }
@@ -55,16 +54,6 @@ namespace Microsoft.Owin.Security
         internal AuthenticationManager(OwinContext owin)
         {
             this.owin = owin;
-        }
-
-        public ClaimsPrincipal User
-        {
-            get
-            {
-                var user = owin.HttpContext.User;
-                return user == null ? null : user as ClaimsPrincipal ?? new ClaimsPrincipal(user);
-            }
-            set { owin.HttpContext.User = value; }
         }
 
         public void SignIn(AuthenticationProperties properties, params ClaimsIdentity[] identities)
