@@ -43,9 +43,7 @@ start() {
     local chatport=$((port + 2000))
     local dir="$STATE/$port"
     stop "$port"
-    mkdir -p "$dir/tmp" "$dir/bin"
-    # the stand-in for the desktop program that opens a file (Process.Start), first on the server's PATH
-    cp "$ROOT/stubs/xdg-open" "$dir/bin/xdg-open" 2>/dev/null && chmod +x "$dir/bin/xdg-open" || true
+    mkdir -p "$dir/tmp"
     cat > "$dir/nginx.conf" <<CONF
 daemon off;
 pid $dir/nginx.pid.run;
@@ -74,7 +72,7 @@ CONF
         python3 "$ROOT/stubs/ChatApi/chat_api.py" "$chatport" > "$dir/chat.log" 2>&1 &
         echo $! > "$dir/chat.pid"
     fi
-    (cd "$WEB" && PATH="$dir/bin:$PATH" TELRANOR_OPEN_LOG="$dir/opened.log" TELRANOR_CHAT_URL="http://127.0.0.1:$chatport/" \
+    (cd "$WEB" && TELRANOR_CHAT_URL="http://127.0.0.1:$chatport/" \
         exec fastcgi-mono-server4 --applications=/:"$WEB" --socket=tcp:127.0.0.1:$fport --printlog --loglevels=Standard) > "$dir/fastcgi.log" 2>&1 &
     echo $! > "$dir/fastcgi.pid"
     nginx -c "$dir/nginx.conf" > "$dir/nginx.log" 2>&1 &
