@@ -70,16 +70,15 @@ var site = (function () {
         var form = e.target;
         if (form.getAttribute('data-ajax') !== 'true') return;
         e.preventDefault();
-        if (form.getAttribute('data-confirm') && !confirm(form.getAttribute('data-confirm'))) return;
         post(form.action, new FormData(form), form.getAttribute('data-target'), form.id);
     });
 
     document.addEventListener('click', function (e) {
-        var link = e.target.closest('a[data-ajax="true"], button[data-url]');
+        var link = e.target.closest('a[data-ajax="true"]');
         if (!link) return;
         e.preventDefault();
         if (link.getAttribute('data-confirm') && !confirm(link.getAttribute('data-confirm'))) return;
-        var url = link.getAttribute('href') || link.getAttribute('data-url');
+        var url = link.getAttribute('href');
         if (link.getAttribute('data-method') === 'post') post(url, {}, link.getAttribute('data-target'));
         else load(url, link.getAttribute('data-target'));
     });
