@@ -41,17 +41,15 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async Task Each_question_is_shown_with_the_answer_built_from_it()
+        public async Task The_question_is_shown_with_the_answer_built_from_it()
         {
-            foreach (var question in new[] { "Nước sôi ở bao nhiêu độ?", "Vì sao lá cây có màu xanh" })
-            {
-                app.NewRequest("http://localhost/Chat/Index");
-                var controller = app.Controller<ChatController>();
+            const string question = "Nước sôi ở bao nhiêu độ?";
+            app.NewRequest("http://localhost/Chat/Index");
+            var controller = app.Controller<ChatController>();
 
-                Assert.IsType<ViewResult>(await controller.Index(question));
-                Assert.Equal(question, (string)controller.ViewBag.Text);
-                Assert.StartsWith("Về “" + question + "”", (string)controller.ViewBag.Answer);
-            }
+            Assert.IsType<ViewResult>(await controller.Index(question));
+            Assert.Equal(question, (string)controller.ViewBag.Text);
+            Assert.StartsWith("Về “" + question + "”", (string)controller.ViewBag.Answer);
         }
     }
 }

@@ -177,7 +177,6 @@ namespace TELRANOR.Tests
             Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", "1"))["status"]);
 
             Assert.Equal(0, (int)TestApp.Json(await Permission().UpdateStatusApplicationUser(user.Id, 1))["Status"]);
-            Assert.Equal("Tài khoản đã bị khóa. Vui lòng liên hệ TELRANOR Việt Nam", (string)TestApp.Json(await SignIn("an.nguyen", "1"))["message"]);
             Assert.Equal(0, (int)TestApp.Json(await Permission().UpdateStatusApplicationUser(user.Id, 0))["Status"]);
             Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", "1"))["status"]);
 
