@@ -3,7 +3,7 @@
 
 -- Identity tables (AspNet*)
 -- ASP.NET Identity (stubs/Identity): users with the app's EmployeeId/LevelId, roles (TPH with ApplicationRole:
--- Discriminator 'ApplicationRole' or 'IdentityRole'), user-roles, claims, logins. Dates are TEXT, bools INTEGER 0/1.
+-- Discriminator 'ApplicationRole' or 'IdentityRole'), user-roles. Dates are TEXT, bools INTEGER 0/1.
 -- UserName, Email and role Name ignore case, as under SQL Server's default collation.
 CREATE TABLE IF NOT EXISTS AspNetUsers (
     Id                   TEXT    NOT NULL PRIMARY KEY,
