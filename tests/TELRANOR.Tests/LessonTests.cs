@@ -47,10 +47,10 @@ namespace TELRANOR.Tests
             Assert.True(File.Exists(web.MapPath("~/Content/Thumbnail/" + avatar)));
 
             var json = TestApp.Json(await Lesson(new { name = "Bài 1", course = courses[0], typebook = 1, typelesson = 1, avatar },
-                WebRoot.File("bai1.docx"), WebRoot.File("bai1.pptx")).UploadFiles());
+                WebRoot.File("bai1.docx"), WebRoot.File("bai1.pptx"), WebRoot.File("cai-dat.exe")).UploadFiles());
             Assert.Equal(0, (int)json["data"]);
             Assert.Equal(1, (int)json["count"]);
-            Assert.Equal("Tập tin: bai1.pptx: Không thuộc định dạng cho phép tải lên <br>", (string)json["message"]);
+            Assert.Equal("Tập tin: bai1.pptx: Không thuộc định dạng cho phép tải lên <br>Tập tin: cai-dat.exe: Không thuộc định dạng cho phép tải lên <br>", (string)json["message"]);
             await Upload("Bài giảng 1", courses[0], 3, "bai1.pptx");
             Assert.Equal("Tập tin: anh.png: Không thuộc định dạng cho phép tải lên <br>", await Upload("Ảnh", courses[0], 2, "anh.png"));
 
@@ -95,7 +95,10 @@ namespace TELRANOR.Tests
             await Lesson().LoadFileAgain(1, path, copy, true);
             Assert.Equal(300, new FileInfo(copy).Length);
 
-            Assert.Equal("Không tồn tại tập tin này", (string)TestApp.Json(await Lesson().LoadFileAgain(1, path, copy + ".x", false))["message"]);
+            var missing = TestApp.Json(await Lesson().LoadFileAgain(1, path, copy + ".x", false));
+            Assert.Equal(-1, (int)missing["data"]);
+            Assert.Equal("Không tồn tại tập tin này", (string)missing["message"]);
+            Assert.Equal("Không tồn tại tập tin này", (string)TestApp.Json(await Lesson().LoadFileAgain(1, path, web.MapPath("~/Content/Upload/Lesson/" + path), false))["message"]);
             Assert.Equal(-1, (int)TestApp.Json(await Lesson().LoadFile(1, "khong-co.docx"))["data"]);
         }
 

@@ -248,6 +248,7 @@ namespace TELRANOR.Web.Controllers.Category
         {
             try
             {
+                name = Path.GetFileName(name);
                 string existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/"), name);
                 if (category == 2)
                 {
@@ -294,13 +295,15 @@ namespace TELRANOR.Web.Controllers.Category
             {
                 if (!next)
                 {
-                    if (System.IO.File.Exists(pathOld))
+                    string pathSave = Directory.Exists(FunctionHelper.folderSave) ? FunctionHelper.folderSave : Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                    if (!string.IsNullOrEmpty(pathOld) && Path.GetFullPath(pathOld).StartsWith(Path.GetFullPath(pathSave + "\\GDVIETNAM") + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(pathOld))
                     {
                         Process.Start(pathOld ?? "");
                         return Json(new { data = 0, message = "Thao tác thành công" }, JsonRequestBehavior.AllowGet);
                     }
-                    return Json(new { data = 0, message = "Không tồn tại tập tin này" }, JsonRequestBehavior.AllowGet);
+                    return Json(new { data = -1, message = "Không tồn tại tập tin này" }, JsonRequestBehavior.AllowGet);
                 }
+                nameRoot = Path.GetFileName(nameRoot);
                 string existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[categoryRoot] + "/"), nameRoot);
                 if (categoryRoot == 2)
                 {
@@ -433,7 +436,7 @@ namespace TELRANOR.Web.Controllers.Category
                         string[] extensionExcels = { ".xls", ".xlsm", ".xlsx", ".xlt", ".xltm", ".xltx", ".xla", ".xll", ".xlm" };
                         string[] extensionWords = { ".pdf", ".doc", ".docx" };
 
-                        if (Array.IndexOf(extensions, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionImg, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionVideos, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionExcels, Path.GetExtension(file.FileName).ToLower()) != -1)
+                        if (Array.IndexOf(extensions, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionImg, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionVideos, Path.GetExtension(file.FileName).ToLower()) != -1 || Array.IndexOf(extensionExcels, Path.GetExtension(file.FileName).ToLower()) != -1 || !extensionPowers.Concat(extensionWords).Contains(Path.GetExtension(file.FileName).ToLower()))
                         {
                             MESS = MESS + "Tập tin: " + fileName + ": Không thuộc định dạng cho phép tải lên <br>";
                         }
