@@ -45,11 +45,11 @@ namespace TELRANOR.Tests
             var topic = Topic(courses[0], "Bài 1");
             var avatar = (string)TestApp.Json(Library(null, WebRoot.File("bia.jpg")).UploadAvatar())["Avatar"];
 
-            var one = TestApp.Json(await Library(new { name = "Đọc thơ", course = courses[0], topic, avatar }, WebRoot.File("doc.mp4"), WebRoot.File("bai.docx")).UploadFiles());
+            var one = TestApp.Json(await Library(new { name = "Đọc thơ", course = courses[0], topic, avatar }, WebRoot.File("doc.mp4"), WebRoot.File("bai.docx"), WebRoot.File("cai-dat.exe")).UploadFiles());
             Assert.Equal(1, (int)one["CountSuccess"]);
-            Assert.Equal("Tập tin: bai.docx: Không thuộc định dạng cho phép tải lên <br>", (string)one["Notication"]);
-            var several = TestApp.Json(await Library(new { course = courses[0], topic, name_0 = "Tranh", name_1 = "Bài hát", name_2 = "Sách", name_3 = "Ghi chú" },
-                WebRoot.File("tranh.png", WebRoot.Png()), WebRoot.File("hat.mp3"), WebRoot.File("sach.pdf"), WebRoot.File("ghi.txt")).UploadMultiFiles());
+            Assert.Equal("Tập tin: bai.docx: Không thuộc định dạng cho phép tải lên <br>Tập tin: cai-dat.exe: Không thuộc định dạng cho phép tải lên <br>", (string)one["Notication"]);
+            var several = TestApp.Json(await Library(new { course = courses[0], topic, name_0 = "Tranh", name_1 = "Bài hát", name_2 = "Sách", name_3 = "Ghi chú", name_4 = "Cài đặt" },
+                WebRoot.File("tranh.png", WebRoot.Png()), WebRoot.File("hat.mp3"), WebRoot.File("sach.pdf"), WebRoot.File("ghi.txt"), WebRoot.File("cai-dat.exe")).UploadMultiFiles());
             Assert.Equal(0, (int)several["Code"]);
             Assert.Equal(4, (int)several["CountSuccess"]);
 
@@ -88,7 +88,10 @@ namespace TELRANOR.Tests
             Assert.Equal(copy, (string)again["PathExist"]);
             Assert.Equal(3, (int)again["Category"]);
 
-            Assert.Equal("Không tồn tại tập tin này", (string)TestApp.Json(await Library().LoadFileAgain(3, path, "/etc/hostname", false))["Notication"]);
+            Assert.NotEqual("Không tồn tại tập tin này", (string)TestApp.Json(await Library().LoadFileAgain(3, path, copy, false))["Notication"]);
+            var missing = TestApp.Json(await Library().LoadFileAgain(3, path, "/etc/hostname", false));
+            Assert.Equal(-1, (int)missing["Code"]);
+            Assert.Equal("Không tồn tại tập tin này", (string)missing["Notication"]);
             Assert.Equal("Chưa tìm thấy tập tin này", (string)TestApp.Json(await Library().LoadFile(3, "khong-co.pdf"))["Notication"]);
         }
     }

@@ -236,7 +236,7 @@ namespace TELRANOR.Web.Controllers
                     {
                         pathSave = FunctionHelper.folderSave;
                     }
-                    string folderSave = System.IO.Path.GetFullPath(pathSave + "\\GDVIETNAM") + "\\";
+                    string folderSave = System.IO.Path.GetFullPath(pathSave + "\\GDVIETNAM") + System.IO.Path.DirectorySeparatorChar;
                     if (!string.IsNullOrEmpty(pathOld)
                         && System.IO.Path.GetFullPath(pathOld).StartsWith(folderSave, StringComparison.OrdinalIgnoreCase)
                         && System.IO.File.Exists(pathOld))
@@ -246,7 +246,7 @@ namespace TELRANOR.Web.Controllers
                     }
                     else
                     {
-                        return Json(new { Code = 0, Notication = "Không tồn tại tập tin này" }, JsonRequestBehavior.AllowGet);
+                        return Json(new { Code = -1, Notication = "Không tồn tại tập tin này" }, JsonRequestBehavior.AllowGet);
                     }
                 }
                 else
@@ -324,6 +324,7 @@ namespace TELRANOR.Web.Controllers
                     string[] excelExtensions = { ".xls", ".xlsm", ".xlsx", ".xlt", ".xltm", ".xltx", ".xla", ".xll", ".xlm" };
                     string[] wordExtension = { ".doc", ".docx" };
                     string[] pdfExtension = { ".pdf" };
+                    string[] documentExtension = { ".txt" };
 
                     for (int i = 0; i < files.Count; i++)
                     {
@@ -344,6 +345,7 @@ namespace TELRANOR.Web.Controllers
                         if (Array.IndexOf(wordExtension, Path.GetExtension(file.FileName).ToLower()) != -1
                             || Array.IndexOf(powerPointExtensions, Path.GetExtension(file.FileName).ToLower()) != -1
                             || Array.IndexOf(excelExtensions, Path.GetExtension(file.FileName).ToLower()) != -1
+                            || !imageExtensions.Concat(videoExtensions).Concat(audioExtensions).Concat(pdfExtension).Concat(documentExtension).Contains(Path.GetExtension(file.FileName).ToLower())
                             )
                         {
                             error = error + "Tập tin: " + fname + ": Không thuộc định dạng cho phép tải lên <br>";
@@ -452,6 +454,7 @@ namespace TELRANOR.Web.Controllers
                     string[] excelExtensions = { ".xls", ".xlsm", ".xlsx", ".xlt", ".xltm", ".xltx", ".xla", ".xll", ".xlm" };
                     string[] wordExtension = { ".doc", ".docx" };
                     string[] pdfExtension = { ".pdf" };
+                    string[] documentExtension = { ".txt" };
 
                     for (int i = 0; i < files.Count; i++)
                     {
@@ -469,6 +472,7 @@ namespace TELRANOR.Web.Controllers
                         if (Array.IndexOf(wordExtension, Path.GetExtension(file.FileName).ToLower()) != -1
                             || Array.IndexOf(powerPointExtensions, Path.GetExtension(file.FileName).ToLower()) != -1
                             || Array.IndexOf(excelExtensions, Path.GetExtension(file.FileName).ToLower()) != -1
+                            || !imageExtensions.Concat(videoExtensions).Concat(audioExtensions).Concat(pdfExtension).Concat(documentExtension).Contains(Path.GetExtension(file.FileName).ToLower())
                             )
                         {
                             error = error + "Tập tin: " + fname + ": Không thuộc định dạng cho phép tải lên <br>";
