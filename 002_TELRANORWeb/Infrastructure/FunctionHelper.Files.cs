@@ -47,6 +47,10 @@ namespace TELRANOR.Web
                 foreach (ZipEntry entry in zip.Entries)
                 {
                     var parts = entry.FileName.Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+                    if (!Path.GetFullPath(Path.Combine(extractFolder, string.Join("/", parts))).StartsWith(Path.GetFullPath(extractFolder) + Path.DirectorySeparatorChar))
+                    {
+                        continue;
+                    }
                     var folders = entry.IsDirectory ? parts.Length : parts.Length - 1;
                     if (folders >= 1 && parts[0] != level1)
                     {

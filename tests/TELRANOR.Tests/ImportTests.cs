@@ -75,6 +75,10 @@ namespace TELRANOR.Tests
                 Assert.True(File.Exists(web.MapPath("~/Content/Thumbnail/" + library[1].PreviewImage)));
                 Assert.True(library.All(x => File.Exists(web.MapPath("~/Content/Upload/Library/" + x.Path))));
             }
+            // files of the same name in two folders: each its own
+            Import("trung-ten.zip", Zip("Ngữ văn 6/Bài 2/Ghi chú.txt", "Ngữ văn 6/Bài 3/Ghi chú.txt"));
+            using (var db = app.Db())
+                Assert.Equal("Ngữ văn 6/Bài 3/Ghi chú.txt", File.ReadAllText(web.MapPath("~/Content/Upload/Library/" + db.FileLibraries.OrderByDescending(x => x.ID).First().Path)));
         }
 
         [Fact]
@@ -94,6 +98,8 @@ namespace TELRANOR.Tests
             var wrong = Import("de-cuong.docx", new byte[10]);
             Assert.False((bool)wrong["Status"]);
             Assert.Equal("Sai định dạng tập tin. Tập tin tải lên phải thuộc dạng .zip.", (string)wrong["Message"]);
+            // a file name that carries a folder
+            Assert.Equal("Không có dữ liệu cần thiết để tải thêm.", (string)Import("Tư liệu/tu-lieu.zip", Zip("Tư liệu/Sách tham khảo/Đề cương.docx"))["Message"]);
         }
     }
 }

@@ -54,6 +54,7 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         public async Task<ActionResult> ImportData()
         {
+            string storedFolder = null;
             try
             {
                 string message = "";
@@ -77,9 +78,9 @@ namespace TELRANOR.Web.Controllers
                     {
                         if (fileSelect.FileName.EndsWith(".zip"))
                         {
-                            string storedFolder = Path.Combine(Server.MapPath("~/Temp"), Guid.NewGuid().ToString());
+                            storedFolder = Path.Combine(Server.MapPath("~/Temp"), Guid.NewGuid().ToString());
                             Directory.CreateDirectory(storedFolder);
-                            string fileZipSelect = Path.Combine(storedFolder, fileSelect.FileName);
+                            string fileZipSelect = Path.Combine(storedFolder, Path.GetFileName(fileSelect.FileName));
                             fileSelect.SaveAs(fileZipSelect);
                             List<FileData> fileDatas = FunctionHelper.ReadArchiveFile(fileZipSelect, storedFolder, out folderPathErrors);
                             if (fileDatas.Count > 0)
@@ -107,6 +108,7 @@ namespace TELRANOR.Web.Controllers
                                         }
                                         else
                                         {
+                                            typeBookSelect = 0;
                                             Topic tpExist = _topicService.GetByNameAndCourse(item.FolderNameLevel2, courseIdSelect);
                                             if (tpExist == null)
                                             {
@@ -133,6 +135,7 @@ namespace TELRANOR.Web.Controllers
                                                 if (postedFiles[j1].FileName == item.FileName)
                                                 {
                                                     fileImport = postedFiles[j1];
+                                                    folderPathErrors.RemoveAt(j1);
                                                     break;
                                                 }
                                             }
@@ -225,14 +228,6 @@ namespace TELRANOR.Web.Controllers
                                     if (countSuccess > 0)
                                     {
                                         message = "Tải lên thành công " + countSuccess + " dòng dữ liệu.";
-                                        try
-                                        {
-                                            Directory.Delete(storedFolder, true);
-                                        }
-                                        catch (Exception)
-                                        {
-
-                                        }
                                     }
                                     else
                                     {
@@ -271,7 +266,20 @@ namespace TELRANOR.Web.Controllers
             {
                 return Json(new { Status = false, Message = "Tải lên thất bại, vui lòng kiểm tra lại cấu trúc thư mục." }, JsonRequestBehavior.AllowGet);
             }
+            finally
+            {
+                if (storedFolder != null)
+                {
+                    try
+                    {
+                        Directory.Delete(storedFolder, true);
+                    }
+                    catch (Exception)
+                    {
 
+                    }
+                }
+            }
         }
         
         public Result CreateTopic(string fileName, int courseID, bool active)
