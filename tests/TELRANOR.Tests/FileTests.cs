@@ -62,6 +62,8 @@ namespace TELRANOR.Tests
             Assert.Equal("Tập tin: mau.docx: Không thuộc định dạng powerpoint cho mẫu giáo án <br>", (string)json["Pesan"]);
             Assert.Equal(1, (int)json["So"]);
             Assert.Equal("Độ dài ghi chú vượt 255 ký tự", (string)TestApp.Json(Files(new { description = new string('x', 256) }).UploadFiles())["Pesan"]);
+            json = TestApp.Json(Files(new { name = "Cài đặt", course = 1, topic = 2, category = 0, avatar = "" }, WebRoot.File("cai-dat.exe")).UploadFiles());
+            Assert.Equal("Tập tin: cai-dat.exe: Không thuộc định dạng cho phép tải lên <br>", (string)json["Pesan"]);
             Assert.Equal(2, Grid(Files().GridFilePartial(true)).Count);
         }
 
@@ -77,6 +79,11 @@ namespace TELRANOR.Tests
                 new object[] { edited.Name, edited.Author, edited.CourseId, edited.TopicId, edited.Description, edited.ApproveBy, edited.Category, edited.PreviewImage });
             Assert.False(File.Exists(web.MapPath("~/Content/Upload/Document/" + file.Path)));
             Assert.True(File.Exists(web.MapPath("~/Content/Upload/Template/" + file.Path)));
+            // no avatar keeps the thumbnail; one given as its address is stored by its name
+            Assert.Equal("Cập nhật thành công", (string)TestApp.Json(await Files().UpdateData(file.ID, "Tài liệu mới", "Trần B", 3, 4, "", "", 2, null))["Pesan"]);
+            var avatar = (string)TestApp.Json(Files(null, WebRoot.File("bia.png")).UploadAvatar())["Path"];
+            await Files().UpdateData(file.ID, "Tài liệu mới", "Trần B", 3, 4, "", "", 2, "/Content/Thumbnail/" + avatar);
+            Assert.Equal(avatar, Grid(Files().GridFilePartial(true)).Single().PreviewImage);
             Assert.Equal("Không tồn tại thông tin tài liệu", (string)TestApp.Json(await Files().UpdateData(99, "x", "", 1, 1, "", "", 0, "-1"))["Pesan"]);
         }
 
@@ -95,6 +102,10 @@ namespace TELRANOR.Tests
             Assert.False(File.Exists(web.MapPath("~/Content/Thumbnail/" + file.PreviewImage)));
             var missing = (PartialViewResult)Files().RemoveData(file.ID, file.Path, file.Category, true);
             Assert.Equal("Không tồn tại dữ liệu này", missing.ViewData["EditError"]);
+            // only the name of the path counts
+            var second = Upload(0, "tai-lieu.pdf");
+            Files().RemoveData(second.ID, "/Content/Upload/Document/" + second.Path, second.Category, true);
+            Assert.False(File.Exists(web.MapPath("~/Content/Upload/Document/" + second.Path)));
         }
     }
 }

@@ -57,6 +57,7 @@ namespace TELRANOR.Web.Controllers
             }
             catch (Exception ex)
             {
+                ViewData["EditError"] = ex.Message;
                 return PartialView("GridFilePartial");
             }
         }
@@ -142,6 +143,8 @@ namespace TELRANOR.Web.Controllers
                     string[] typeVideo = { ".avi", ".flv", ".wmv", ".mov", ".mp4", ".mpeg", ".divx", ".3gp" };
                     // loại giáo án
                     string[] typePowerpoint = { ".pptx", ".pptm", ".ppt", ".potx", ".potm", ".pot", ".ppsx", ".ppsm", ".pps" };
+                    // tài liệu: Word, Excel, PDF và âm thanh
+                    string[] typeDocument = { ".doc", ".docx", ".xls", ".xlsm", ".xlsx", ".xlt", ".xltm", ".xltx", ".xla", ".xll", ".xlm", ".pdf", ".mp3", ".wma", ".wav", ".flac", ".aac", ".ogg", ".aiff" };
 
                     for (var i = 0; i < fileData.Count; i++)
                     {
@@ -163,6 +166,14 @@ namespace TELRANOR.Web.Controllers
                             )
                         {
                             er = er + "Tập tin: " + pName + ": Không thuộc định dạng powerpoint cho mẫu giáo án <br>";
+                            continue;
+                        }
+                        if (Array.IndexOf(typeImage, Path.GetExtension(p.FileName).ToLower()) == -1 &&
+                            Array.IndexOf(typeVideo, Path.GetExtension(p.FileName).ToLower()) == -1 &&
+                            Array.IndexOf(typePowerpoint, Path.GetExtension(p.FileName).ToLower()) == -1 &&
+                            Array.IndexOf(typeDocument, Path.GetExtension(p.FileName).ToLower()) == -1)
+                        {
+                            er = er + "Tập tin: " + pName + ": Không thuộc định dạng cho phép tải lên <br>";
                             continue;
                         }
 
@@ -198,7 +209,7 @@ namespace TELRANOR.Web.Controllers
                             };
                             mFile.ApproveBy = description;
 
-                            mFile.PreviewImage = avatar;
+                            mFile.PreviewImage = Path.GetFileName(avatar);
 
                             mFile.CreateBy = User.Identity.Name;
                             mFile.ActiveBy = User.Identity.Name;
@@ -282,14 +293,14 @@ namespace TELRANOR.Web.Controllers
                     dbFile.Category = category;
                     dbFile.ApproveBy = description;
 
-                    if (avatar.Length > 2)
+                    if (avatar != null && avatar.Length > 2)
                     {
                         var dbFileOldImage = dbFile.PreviewImage;
                         if (System.IO.File.Exists(Server.MapPath("~/Content/Thumbnail/" + dbFileOldImage)))
                         {
                             System.IO.File.Delete(Server.MapPath("~/Content/Thumbnail/" + dbFileOldImage));
                         }
-                        dbFile.PreviewImage = avatar;
+                        dbFile.PreviewImage = Path.GetFileName(avatar);
                     }
                     if (cateOld != category)
                     {
@@ -355,9 +366,9 @@ namespace TELRANOR.Web.Controllers
                             {
                                 System.IO.File.Delete(Server.MapPath("~/Content/Thumbnail/" + dbFileOldImage));
                             }
-                            if (System.IO.File.Exists(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/" + path)))
+                            if (System.IO.File.Exists(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/" + Path.GetFileName(path))))
                             {
-                                System.IO.File.Delete(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/" + path));
+                                System.IO.File.Delete(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/" + Path.GetFileName(path)));
                             }
                         }
                         return GridFilePartial(active);
