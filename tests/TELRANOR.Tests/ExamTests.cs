@@ -123,6 +123,9 @@ namespace TELRANOR.Tests
 
             Controller().EditModesDeleteExamLevelPartial(rows[1], exam, 1);
             using (var db = app.Db()) Assert.Equal(new[] { 4 }, db.ExamLevels.Where(x => x.ExamId == exam).Select(x => x.Number));
+            Controller().EditModesAddNewExamLevelEditPartial(new ExamLevelViewModel { ExamId = exam, LevelId = 2, Number = 1 }, exam, 1, 2);
+            Controller().EditModesAddNewExamLevelEditPartial(new ExamLevelViewModel { ExamId = exam, LevelId = 3, Number = 0, Type = 1 }, exam, 1, 2);
+            using (var db = app.Db()) Assert.Equal(new[] { 2, 2, 2 }, db.ExamLevels.Where(x => x.ExamId == exam).Select(x => x.TopicId));
         }
 
         [Fact]
@@ -140,6 +143,7 @@ namespace TELRANOR.Tests
         public void Generated_child_tests_hold_the_structures_questions_shuffled_and_are_listed_regenerated_and_removed()
         {
             var exam = ExamWithStructure();
+            Controller().EditModesAddNewExamLevelEditPartial(new ExamLevelViewModel { ExamId = exam, LevelId = 3, Number = 0 }, exam, 1, 2);
             var json = TestApp.Json(Controller().AddExam(exam, 1, new[] { 2 }, "Kiểm tra", 5, 45, "Trắc nghiệm", 7, 3));
             Assert.Equal(0, (int)json["result"]);
 
@@ -172,6 +176,9 @@ namespace TELRANOR.Tests
             }
             var empty = NewExam();
             Assert.Equal("Chưa phân bổ cơ cấu đề", (string)TestApp.Json(Controller().AddExam(empty, 1, null, "x", 1, 1, "x", 1, 1))["message"]);
+            Controller().EditModesAddNewExamLevelPartial(2, empty, 1, 1, 5, 2, 0, 0, 0, 0, 0);
+            Assert.Equal("Số câu hỏi của độ khó này không đủ", (string)TestApp.Json(Controller().AddExam(empty, 1, null, "x", 1, 1, "x", 1, 1))["message"]);
+            Assert.Equal("Số câu hỏi của độ khó này không đủ", (string)TestApp.Json(Controller().EditExam(empty, 1, 2, "x", 1, 1, "x"))["message"]);
         }
 
         [Fact]

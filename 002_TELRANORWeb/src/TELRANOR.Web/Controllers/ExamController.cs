@@ -426,7 +426,7 @@ namespace TELRANOR.Web.Controllers
                     if (examLevelViewModel.SumPoint < value)
                     {
                         ViewData["EditError"] = "Bạn chọn tính điểm theo tổng điểm, tổng điểm nhập không đúng";
-                        return GridExamLevelEditPartial(exam, course);
+                        return GridExamLevelPartial(exam, course);
                     }
                 }
                 if (!examLevelViewModel.SumPoint.HasValue) examLevelViewModel.SumPoint = 0;
@@ -583,7 +583,8 @@ namespace TELRANOR.Web.Controllers
                         {
                             ExamId = exam,
                             LevelId = examLevelViewModel.LevelId,
-                            Number = examLevelViewModel.Number
+                            Number = examLevelViewModel.Number,
+                            TopicId = topic
                         };
                         Result questiontype = _examService.AddExamLevel(question);
                         if (questiontype.Status)
@@ -612,7 +613,8 @@ namespace TELRANOR.Web.Controllers
                         {
                             ExamId = exam,
                             LevelId = examLevelViewModel.LevelId,
-                            Number = examLevelViewModel.Number
+                            Number = examLevelViewModel.Number,
+                            TopicId = topic
                         };
                         Result questiontype = _examService.AddExamLevel(question);
                         if (questiontype.Status)
@@ -992,7 +994,16 @@ namespace TELRANOR.Web.Controllers
                             //vc
                             int number_random = 0;
                             var question_vc = _questionService.GetAllByActiveAndCourseTopicLevel(true, course, item.TopicId, item.LevelId).ToList();
-                            do
+                            if (item.Number > question_vc.Count(x => !SameValueQuestion(lsttestquestion, x.ID)))
+                            {
+                                _testService.ClearAllTestByExam(exam.ID);
+                                return Json(new
+                                {
+                                    result = -1,
+                                    message = "Số câu hỏi của độ khó này không đủ"
+                                }, JsonRequestBehavior.AllowGet);
+                            }
+                            while (number_random < item.Number)
                             {
                                 int index_vc = new Random().Next(0, question_vc.Count());
                                 if (!SameValueQuestion(lsttestquestion, question_vc[index_vc].ID))
@@ -1000,7 +1011,7 @@ namespace TELRANOR.Web.Controllers
                                     lsttestquestion.Add(new TestQuestion { QuestionId = question_vc[index_vc].ID, TestId = lstexamtest[0].ID });
                                     number_random++;
                                 }
-                            } while (number_random != item.Number);
+                            }
                         }
 
                         if (!_testService.AddQuestionToTest(lsttestquestion, lstexamtest[0].TestId))
@@ -1469,7 +1480,16 @@ namespace TELRANOR.Web.Controllers
                                     {
                                         int number_random = 0;
                                         var question_vc = _questionService.GetAllByActiveAndCourseTopicLevel(true, course, item.TopicId, item.LevelId).ToList();
-                                        do
+                                        if (item.Number > question_vc.Count(x => !SameValueQuestion(lsttestquestion, x.ID)))
+                                        {
+                                            _testService.ClearAllTestByExam(exam.ID);
+                                            return Json(new
+                                            {
+                                                result = -1,
+                                                message = "Số câu hỏi của độ khó này không đủ"
+                                            }, JsonRequestBehavior.AllowGet);
+                                        }
+                                        while (number_random < item.Number)
                                         {
                                             int index_vc = new Random().Next(0, question_vc.Count());
                                             if (!SameValueQuestion(lsttestquestion, question_vc[index_vc].ID))
@@ -1477,7 +1497,7 @@ namespace TELRANOR.Web.Controllers
                                                 lsttestquestion.Add(new TestQuestion { QuestionId = question_vc[index_vc].ID, TestId = resultctest.ID });
                                                 number_random++;
                                             }
-                                        } while (number_random != item.Number);
+                                        }
                                     }
                                     if (!_testService.AddQuestionToTest(lsttestquestion, resultctest.ID))
                                     {
@@ -1813,7 +1833,7 @@ namespace TELRANOR.Web.Controllers
                 string listerror = "";
                 if (error.Length > 2)
                 {
-                    listerror = error + ". Xảy ra các lỗi sau: <br>" + error;
+                    listerror = "Thêm " + i.ToString() + " câu hỏi thành công. Xảy ra các lỗi sau: <br>" + error;
                     return Json(new
                     {
                         result = -1,
