@@ -80,6 +80,7 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
             Assert.Equal(1, (int)result.ViewBag.CourseFilterLayoutDataID);
             Assert.Equal(new[] { 2 }, ((IEnumerable<TELRANOR.Model.Models.TypeQuestion>)result.ViewBag.TypeQuestionData).Select(x => x.ID));
             Assert.Equal(new[] { "Tất cả", "Chung", "Đại số", "Hình học" }, ((List<TELRANOR.Model.Models.Topic>)result.ViewBag.TopicFilterData).Select(x => x.Name));
+            Assert.Equal("ComboboxCourseAddQuestionPartital", ((PartialViewResult)Controller().ComboboxCourseAddQuestionPartital()).ViewName);
         }
 
         [Fact]
@@ -224,12 +225,14 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
                 new object[] { 7, "Thiếu đáp án hai", "Nhận biết", "không", 1, "a", "đúng" },
                 new object[] { 8, "Đáp án lạ", "Nhận biết", "không", 1, "a", "phải", "b", "sai" },
                 new object[] { 9, "Điểm chữ", "Nhận biết", "không", "abc", "a", "đúng", "b", "sai" },
+                new object[] { 10, "Điểm gõ nhầm", "Nhận biết", "không", "1a5", "a", "đúng", "b", "sai" },
             }, out var answers, out var errors);
 
             Assert.Equal(3, count);
             Assert.Equal(7, answers);
             Assert.Equal("Nội dung câu hỏi trống, dòng 6<br>Độ khó nhập chưa đúng, dòng 7<br>Thông tin nhiều đáp án câu hỏi chưa đúng, chỉ là có hoặc không, dòng 8<br>"
-                + "Nội dung câu trả lời thứ hai trống, dòng 9<br>Đáp án câu trả lời thứ nhất không đúng, chỉ là sai hoặc đúng, dòng 10<br>Điểm câu hỏi đang nhập không phải là số, dòng 11<br>", errors);
+                + "Nội dung câu trả lời thứ hai trống, dòng 9<br>Đáp án câu trả lời thứ nhất không đúng, chỉ là sai hoặc đúng, dòng 10<br>Điểm câu hỏi đang nhập không phải là số, dòng 11<br>"
+                + "Điểm câu hỏi đang nhập không phải là số, dòng 12<br>", errors);
             Assert.Equal(3, Grid(Controller().GridLibraryQuestionPartial(true, 1, 2, false, null)).Count);
             using (var db = app.Db())
             {
@@ -247,10 +250,11 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
             {
                 new object[] { 1, "Chứng minh định lý", "Nhận biết", 2, 5 },
                 new object[] { 2, "Không có số dòng", "Nhận biết", 2 },
+                new object[] { 3, "Số dòng lẻ", "Nhận biết", 2, 2.5 },
             }, out var answers, out var errors);
 
             Assert.Equal(1, count);
-            Assert.Equal("Số dòng trống để trả lời câu hỏi chưa có, dòng 4<br>", errors);
+            Assert.Equal("Số dòng trống để trả lời câu hỏi chưa có, dòng 4<br>Số dòng trống để trả lời đang nhập không phải là số, dòng 5<br>", errors);
             using (var db = app.Db())
             {
                 var question = db.Questions.Single();

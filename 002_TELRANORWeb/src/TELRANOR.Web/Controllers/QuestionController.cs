@@ -308,11 +308,11 @@ namespace TELRANOR.Web.Controllers
             try
             {
                 var course = _courseService.GetAll().ToList();
-                return PartialView("ComboboxTopicAddQuestionPartital", course);
+                return PartialView("ComboboxCourseAddQuestionPartital", course);
             }
             catch (Exception ex)
             {
-                return PartialView("ComboboxTopicAddQuestionPartital");
+                return PartialView("ComboboxCourseAddQuestionPartital");
             }
         }
 
@@ -1064,7 +1064,7 @@ namespace TELRANOR.Web.Controllers
                         string fnameData = fnameOut + System.Guid.NewGuid().ToString() + ".xlsx";
 
                         var fname1 = Path.Combine(path1, fnameData);
-                        using (FileStream SourceStream = System.IO.File.Open(pathTemplateFile, FileMode.Open))
+                        using (FileStream SourceStream = System.IO.File.OpenRead(pathTemplateFile))
                         {
                             using (FileStream DestinationStream = System.IO.File.Create(Path.Combine(path1, fnameData)))
                             {
@@ -1106,7 +1106,7 @@ namespace TELRANOR.Web.Controllers
                 if (files.Count > 0)
                 {
                     var file = files[0];
-                    if (Array.IndexOf(new[] { ".xlsx", ".xls" }, Path.GetExtension(file.FileName).ToLower()) == -1)
+                    if (Array.IndexOf(new[] { ".xlsx" }, Path.GetExtension(file.FileName).ToLower()) == -1)
                     {
                         return Json(new { Data = -1, MessData = "Tập tin không phải excel" }, JsonRequestBehavior.AllowGet);
                     }
@@ -1120,8 +1120,15 @@ namespace TELRANOR.Web.Controllers
 
                     int numberAnswer;
                     string mess;
-                    int rs = ReadQuestionFromExcel(path, int.Parse(typeId), int.Parse(courseId), int.Parse(topicId), out numberAnswer, out mess);
-                    System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Question/" + Path.GetFileName(file.FileName)));
+                    int rs;
+                    try
+                    {
+                        rs = ReadQuestionFromExcel(path, int.Parse(typeId), int.Parse(courseId), int.Parse(topicId), out numberAnswer, out mess);
+                    }
+                    finally
+                    {
+                        System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Question/" + Path.GetFileName(file.FileName)));
+                    }
                     if (rs == 0)
                     {
                         return Json(new { Data = -1, MessData = mess }, JsonRequestBehavior.AllowGet);
@@ -1216,7 +1223,7 @@ namespace TELRANOR.Web.Controllers
                             continue;
                         }
 
-                        Regex regex = new Regex(@"^[-+]?[0-9]*.?[0-9]+$");
+                        Regex regex = new Regex(@"^[-+]?[0-9]*" + Regex.Escape(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "?[0-9]+$");
                         if (sheet.Cells[row, 5].Value != null && sheet.Cells[row, 5].Text.Trim().Length > 0 && !regex.IsMatch(sheet.Cells[row, 5].Text.Trim()))
                         {
                             error += "Điểm câu hỏi đang nhập không phải là số, dòng " + row.ToString() + "<br>";
@@ -1614,7 +1621,7 @@ namespace TELRANOR.Web.Controllers
                             continue;
                         }
 
-                        Regex regex = new Regex(@"^[-+]?[0-9]*.?[0-9]+$");
+                        Regex regex = new Regex(@"^[-+]?[0-9]*" + Regex.Escape(System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator) + "?[0-9]+$");
                         if (sheet.Cells[row, 4].Value != null && sheet.Cells[row, 4].Text.Trim().Length > 0 && !regex.IsMatch(sheet.Cells[row, 4].Text.Trim()))
                         {
                             error += "Điểm câu hỏi đang nhập không phải là số, dòng " + row.ToString() + "<br>";
@@ -1625,7 +1632,7 @@ namespace TELRANOR.Web.Controllers
                             error += "Số dòng trống để trả lời câu hỏi chưa có, dòng " + row.ToString() + "<br>";
                             continue;
                         }
-                        if (sheet.Cells[row, 5].Value != null && sheet.Cells[row, 5].Text.Trim().Length > 0 && !regex.IsMatch(sheet.Cells[row, 5].Text.Trim()))
+                        if (sheet.Cells[row, 5].Value != null && sheet.Cells[row, 5].Text.Trim().Length > 0 && !Regex.IsMatch(sheet.Cells[row, 5].Text.Trim(), @"^[-+]?[0-9]+$"))
                         {
                             error += "Số dòng trống để trả lời đang nhập không phải là số, dòng " + row.ToString() + "<br>";
                             continue;
