@@ -62,11 +62,14 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async Task SignIn_refuses_unknown_users_and_wrong_passwords_and_locks_after_five_failures()
+        public async Task SignIn_refuses_unknown_users_and_wrong_passwords_keeping_the_sessions_and_locks_after_five_failures()
         {
+            Func<string> stamp = () => { using (var db = app.Db()) return db.Users.Single(x => x.UserName == TestApp.AdminUser).SecurityStamp; };
+            var before = stamp();
             Assert.Equal("Tài khoản không tồn tại", (string)TestApp.Json(await SignIn("nobody", "x"))["message"]);
             for (var i = 0; i < 4; i++)
                 Assert.Equal("Tài khoản hoặc mật khẩu chưa đúng", (string)TestApp.Json(await SignIn(TestApp.AdminUser, "wrong"))["message"]);
+            Assert.Equal(before, stamp());
 
             Assert.Equal("Tài khoản đã bị khóa. Vui lòng liên hệ TELRANOR Việt Nam", (string)TestApp.Json(await SignIn(TestApp.AdminUser, "wrong"))["message"]);
             Assert.Equal(-1, (int)TestApp.Json(await SignIn(TestApp.AdminUser, TestApp.AdminPassword))["status"]);

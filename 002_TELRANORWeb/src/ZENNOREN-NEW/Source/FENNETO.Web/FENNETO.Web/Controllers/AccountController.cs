@@ -81,11 +81,11 @@ namespace TELRANOR.Web.Controllers
             var user = await _userManager.FindByNameAsync(username);
             if (user != null)
             {
-                await UserManager.UpdateSecurityStampAsync(user.Id);
                 var result = await SignInManager.PasswordSignInAsync(username.Trim(), password, false, shouldLockout: true);
                 switch (result)
                 {
                     case SignInStatus.Success:
+                        await UserManager.UpdateSecurityStampAsync(user.Id);
                         return RegiserInformation(username);
                     case SignInStatus.LockedOut:
                         return Json(new
