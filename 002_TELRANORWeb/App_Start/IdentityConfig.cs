@@ -23,7 +23,7 @@ namespace TELRANOR.Web.App_Start
             };
             PasswordValidator = new PasswordValidator
             {
-                RequiredLength = 1
+                RequiredLength = 6
             };
             UserLockoutEnabledByDefault = true;
             DefaultAccountLockoutTimeSpan = TimeSpan.FromMinutes(5);

@@ -134,15 +134,16 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async Task Editing_a_group_replaces_the_roles_of_its_users()
+        public async Task Editing_a_group_replaces_its_roles_in_its_users_and_keeps_those_of_their_other_groups()
         {
             var id = AddGroup("Giáo viên", TeacherRole);
-            await Permission().AddDataApplicationUser("giaovien", 2, 1, new[] { id }, null, null, null);
-            Assert.Equal(new[] { "ActiveLevel" }, RolesOf("giaovien"));
+            var other = AddGroup("Tổ trưởng", "r0000005-0000-0000-0000-000000000000"); // DeactiveLevel
+            await Permission().AddDataApplicationUser("giaovien", 2, 1, new[] { id, other }, null, null, null);
+            Assert.Equal(new[] { "ActiveLevel", "DeactiveLevel" }, RolesOf("giaovien"));
 
             await Permission().EditDataApplicationGroup(id, "Giáo viên", new[] { OtherRole, "r0000001-0000-0000-0000-000000000000" }, new[] { 1 });
 
-            Assert.Equal(new[] { "ActiveMenuGroup", "RemoveLevel" }, RolesOf("giaovien"));
+            Assert.Equal(new[] { "ActiveMenuGroup", "DeactiveLevel", "RemoveLevel" }, RolesOf("giaovien"));
             Assert.Equal(6, RolesOf("admin").Count);
         }
 
@@ -153,12 +154,14 @@ namespace TELRANOR.Tests
             Assert.Equal(new[] { 1 }, Grid<TELRANOR.Model.Models.Course>(Permission().DropDownEditCoursePartial(new List<int> { 1 })).Select(x => x.ID));
 
             var json = TestApp.Json(await Permission().AddDataApplicationUser("giaovien", 2, 1, new[] { group }, new[] { 1 }, new[] { 1 }, new[] { 1 }));
-            Assert.Equal("Tạo tài khoản thành công", (string)json["Message"]);
+            var password = ((string)json["Message"]).Split(' ').Last();
+            Assert.Equal("Tạo tài khoản thành công, mật khẩu: " + password, (string)json["Message"]);
             Assert.Equal("Đã tồn tại email: an@telranor.vn", (string)TestApp.Json(await Permission().AddDataApplicationUser("other", 2, 1, new[] { group }, null, null, null))["Message"]);
             var user = Grid<ApplicationUserViewModel>(Permission().GridApplicationUserPartial()).Single(x => x.UserName == "giaovien");
             Assert.Equal(new[] { 1 }, ((List<TELRANOR.Model.Models.Grade>)((JsonResult)Permission().GetListGradeByUserId(user.Id)).Data).Select(x => x.ID));
 
-            Assert.Equal(0, (int)TestApp.Json(await SignIn("giaovien", "1"))["status"]);
+            Assert.Equal(-1, (int)TestApp.Json(await SignIn("giaovien", "1"))["status"]);
+            Assert.Equal(0, (int)TestApp.Json(await SignIn("giaovien", password))["status"]);
             Assert.Equal(new[] { "/Permission/Index", "/Level/Index" }, SessionHelper.MenuGlobal.Select(x => x.Url));
 
             json = TestApp.Json(await Permission().EditDataApplicationUser(user.Id, "an.nguyen", 2, 1, new[] { 1 }, new[] { 2 }, null, null));
@@ -173,16 +176,31 @@ namespace TELRANOR.Tests
                 db.Users.Single(x => x.Id == user.Id).PasswordHash = null;
                 db.SaveChanges();
             }
-            Assert.Equal(0, (int)TestApp.Json(await Permission().ResetPasswordApplicationUser(user.Id))["Status"]);
-            Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", "1"))["status"]);
+            json = TestApp.Json(await Permission().ResetPasswordApplicationUser(user.Id));
+            Assert.Equal(0, (int)json["Status"]);
+            password = ((string)json["Message"]).Split(' ').Last();
+            Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", password))["status"]);
 
             Assert.Equal(0, (int)TestApp.Json(await Permission().UpdateStatusApplicationUser(user.Id, 1))["Status"]);
             Assert.Equal(0, (int)TestApp.Json(await Permission().UpdateStatusApplicationUser(user.Id, 0))["Status"]);
-            Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", "1"))["status"]);
+            Assert.Equal(0, (int)TestApp.Json(await SignIn("an.nguyen", password))["status"]);
 
             Assert.Equal("Xóa tài khoản thành công", (string)TestApp.Json(await Permission().RemoveDataApplicationUser(user.Id))["Message"]);
-            Assert.Equal("Tài khoản không tồn tại", (string)TestApp.Json(await SignIn("an.nguyen", "1"))["message"]);
+            Assert.Equal("Tài khoản không tồn tại", (string)TestApp.Json(await SignIn("an.nguyen", password))["message"]);
             using (var db = app.Db()) Assert.False(db.ApplicationUserGroups.Any(x => x.UserId == user.Id) || db.UserGradeGroups.Any(x => x.UserId == user.Id));
+        }
+
+        [Fact]
+        public async Task A_group_without_roles_or_menus_and_an_account_without_user_name_or_group_are_saved_with_none()
+        {
+            Assert.Null(Error(Permission().AddDataApplicationGroup("Khách", null, null)));
+            int id;
+            using (var db = app.Db()) id = db.ApplicationGroups.Single(x => x.Name == "Khách").ID;
+            Assert.Null(Error(await Permission().EditDataApplicationGroup(id, "Khách mời", null, null)));
+
+            Assert.Equal(0, (int)TestApp.Json(await Permission().AddDataApplicationUser(null, 2, 1, null, null, null, null))["Status"]);
+            var user = Grid<ApplicationUserViewModel>(Permission().GridApplicationUserPartial()).Single(x => x.UserName == "an@telranor.vn");
+            Assert.Equal(0, (int)TestApp.Json(await Permission().EditDataApplicationUser(user.Id, null, 2, 1, null, null, null, null))["Status"]);
         }
     }
 }

@@ -440,7 +440,7 @@ namespace TELRANOR.Web.Controllers
 
                     //Thêm quyền vào nhóm
                     List<ApplicationRoleGroup> listRoleGroup = new List<ApplicationRoleGroup>();
-                    foreach (string role in roles)
+                    foreach (string role in roles ?? Enumerable.Empty<string>())
                     {
                         listRoleGroup.Add(new ApplicationRoleGroup()
                         {
@@ -454,7 +454,7 @@ namespace TELRANOR.Web.Controllers
                     // Thêm menu vào nhóm
 
                     List<ApplicationGroupMenu> listMenuGroup = new List<ApplicationGroupMenu>();
-                    foreach (int menu in menus)
+                    foreach (int menu in menus ?? Enumerable.Empty<int>())
                     {
                         listMenuGroup.Add(new ApplicationGroupMenu()
                         {
@@ -501,7 +501,7 @@ namespace TELRANOR.Web.Controllers
 
                         //Thêm quyền vào nhóm
                         List<ApplicationRoleGroup> listRoleGroup = new List<ApplicationRoleGroup>();
-                        foreach (string role in roles)
+                        foreach (string role in roles ?? Enumerable.Empty<string>())
                         {
                             listRoleGroup.Add(new ApplicationRoleGroup()
                             {
@@ -527,7 +527,7 @@ namespace TELRANOR.Web.Controllers
                             }
 
                             //Thêm các role mới của user đấy
-                            string[] listNewRoleOfUser = listRole.Select(x => x.Name).ToArray();
+                            string[] listNewRoleOfUser = listRole.Concat(_applicationGroupService.GetListGroupByUserId(user.Id).Where(x => x.ID != dbApplicationGroup.ID).SelectMany(x => _applicationRoleService.GetListRoleByGroupId(x.ID))).Select(x => x.Name).Distinct().ToArray();
                             foreach (var role in listNewRoleOfUser)
                             {
                                 await _userManager.AddToRoleAsync(user.Id, role);
@@ -537,7 +537,7 @@ namespace TELRANOR.Web.Controllers
                         // Thêm menu vào nhóm
 
                         List<ApplicationGroupMenu> listMenuGroup = new List<ApplicationGroupMenu>();
-                        foreach (int menu in menus)
+                        foreach (int menu in menus ?? Enumerable.Empty<int>())
                         {
                             listMenuGroup.Add(new ApplicationGroupMenu()
                             {
@@ -736,7 +736,7 @@ namespace TELRANOR.Web.Controllers
             var dbEmployee = _employeeService.GetById(employee);
             if (dbEmployee != null)
             {
-                if (username.Length > 2)
+                if (username != null && username.Length > 2)
                 {
                     username = username.Trim();
                     //Check email
@@ -772,12 +772,12 @@ namespace TELRANOR.Web.Controllers
                     try
                     {
                         newApplicationUser.Id = Guid.NewGuid().ToString();
-                        var password = "1";
+                        var password = System.Web.Security.Membership.GeneratePassword(8, 1);
                         var result = await _userManager.CreateAsync(newApplicationUser, password);
                         if (result.Succeeded)
                         {
                             var listApplicationUserGroup = new List<ApplicationUserGroup>();
-                            foreach(var item in applicationGroups)
+                            foreach(var item in applicationGroups ?? Enumerable.Empty<int>())
                             {
                                 listApplicationUserGroup.Add(new ApplicationUserGroup()
                                 {
@@ -865,7 +865,7 @@ namespace TELRANOR.Web.Controllers
                             var successResult = new
                             {
                                 Status = 0,
-                                Message = "Tạo tài khoản thành công"
+                                Message = "Tạo tài khoản thành công, mật khẩu: " + password
                             };
                             return Json(successResult, JsonRequestBehavior.AllowGet);
                         }
@@ -924,12 +924,12 @@ namespace TELRANOR.Web.Controllers
                     try
                     {
                         newApplicationUser.Id = Guid.NewGuid().ToString();
-                        var password = "1";
+                        var password = System.Web.Security.Membership.GeneratePassword(8, 1);
                         var result = await _userManager.CreateAsync(newApplicationUser, password);
                         if (result.Succeeded)
                         {
                             var listApplicationUserGroup = new List<ApplicationUserGroup>();
-                            foreach (var item in applicationGroups)
+                            foreach (var item in applicationGroups ?? Enumerable.Empty<int>())
                             {
                                 listApplicationUserGroup.Add(new ApplicationUserGroup()
                                 {
@@ -1017,7 +1017,7 @@ namespace TELRANOR.Web.Controllers
                             var successResult = new
                             {
                                 Status = 0,
-                                Message = "Tạo tài khoản thành công"
+                                Message = "Tạo tài khoản thành công, mật khẩu: " + password
                             };
                             return Json(successResult, JsonRequestBehavior.AllowGet);
                         }
@@ -1058,7 +1058,7 @@ namespace TELRANOR.Web.Controllers
             var dbEmployee = _employeeService.GetById(employee);
             if (dbApplicationUser != null && dbEmployee != null)
             {
-                username = username.Trim();
+                username = (username ?? "").Trim();
                 if (username.Length > 2)
                 {
                     var dbApplicationUserGetByEmail = await _userManager.FindByEmailAsync(dbEmployee.Email);
@@ -1077,7 +1077,7 @@ namespace TELRANOR.Web.Controllers
                         }
                        
                     }
-                    else if (dbApplicationUserGetByUserName != null)
+                    if (dbApplicationUserGetByUserName != null)
                     {
                         if(dbApplicationUserGetByUserName.Id != dbApplicationUser.Id)
                         {
@@ -1118,7 +1118,7 @@ namespace TELRANOR.Web.Controllers
                             }
 
                             var listApplicationUserGroup = new List<ApplicationUserGroup>();
-                            foreach (var item in applicationGroups)
+                            foreach (var item in applicationGroups ?? Enumerable.Empty<int>())
                             {
                                 listApplicationUserGroup.Add(new ApplicationUserGroup()
                                 {
@@ -1307,7 +1307,7 @@ namespace TELRANOR.Web.Controllers
                             }
 
                             var listApplicationUserGroup = new List<ApplicationUserGroup>();
-                            foreach (var item in applicationGroups)
+                            foreach (var item in applicationGroups ?? Enumerable.Empty<int>())
                             {
                                 listApplicationUserGroup.Add(new ApplicationUserGroup()
                                 {
@@ -1468,13 +1468,14 @@ namespace TELRANOR.Web.Controllers
                 {
                     await _userManager.RemovePasswordAsync(id);
                 }
-                var result = await _userManager.AddPasswordAsync(id, "1");
+                var password = System.Web.Security.Membership.GeneratePassword(8, 1);
+                var result = await _userManager.AddPasswordAsync(id, password);
                 if (result.Succeeded)
                 {
                     var mgs = new
                     {
                         Status = 0,
-                        Message = "Khôi phục mật khẩu thành công"
+                        Message = "Khôi phục mật khẩu thành công, mật khẩu mới: " + password
                     };
                     return Json(mgs, JsonRequestBehavior.AllowGet);
                 }
@@ -1482,7 +1483,7 @@ namespace TELRANOR.Web.Controllers
                 {
                     var mgs = new
                     {
-                        Status = 0,
+                        Status = -1,
                         Message = "Khôi phục mật khẩu không thành công"
                     };
                     return Json(mgs, JsonRequestBehavior.AllowGet);
