@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Security.Principal;
+using System.Web;
 using System.Web.Mvc;
 using TELRANOR.Data;
 using TELRANOR.Model.Models;
@@ -30,6 +33,7 @@ namespace TELRANOR.Tests
             var query = string.Join("&", fields.Concat(fields.Any(x => x.StartsWith("active=")) ? new string[0] : new[] { "active=true" })
                 .Select(x => x.Substring(0, x.IndexOf('=') + 1) + Uri.EscapeDataString(x.Substring(x.IndexOf('=') + 1))));
             app.NewRequest("http://localhost/" + typeof(T).Name + "/" + action + "?" + query);
+            typeof(HttpRequest).GetField("http_method", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(app.Context.Request, "POST"); // as the pages send it
             var invoker = new Invoker();
             Assert.True(invoker.InvokeAction(app.Controller<T>().ControllerContext, action));
             return invoker.Result;
@@ -196,6 +200,9 @@ namespace TELRANOR.Tests
             var grade = Db(db => db.Grades.Find(2));
             Assert.Equal(new object[] { "Lớp 11B", 11, 2 }, new object[] { grade.Name, grade.Number, grade.GradeGroupId });
 
+            app.NewRequest("http://localhost/Grade/RemoveData?id=2&active=true"); // a GET, as a link from another site sends it
+            Assert.False(new Invoker().InvokeAction(app.Controller<GradeController>().ControllerContext, "RemoveData"));
+            Assert.NotNull(Db(db => db.Grades.Find(2)));
             DeactivateReactivateDelete<GradeController>(2);
         }
 
@@ -219,7 +226,7 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public void Level_checks_value_and_name_and_its_three_actions_need_their_roles()
+        public void Level_checks_value_and_name_its_add_and_edit_need_a_sign_in_and_its_three_actions_their_roles()
         {
             Assert.Null(Post<LevelController>(Add, "Name=Giáo viên", "Value=1"));
             Assert.Null(Post<LevelController>(Add, "Name=Tổ trưởng", "Value=2"));
@@ -230,6 +237,10 @@ namespace TELRANOR.Tests
             Assert.Equal("Đã tồn tại giá trị cấp độ: 1", Post<LevelController>(Update, "ID=2", "Name=Tổ trưởng", "Value=1"));
             Assert.Null(Post<LevelController>(Update, "ID=2", "Name=Hiệu trưởng", "Value=3"));
             Assert.Equal("Hiệu trưởng", Db(db => db.Levels.Find(2).Name));
+
+            app.Context.User = new GenericPrincipal(new GenericIdentity(""), new string[0]);
+            Assert.IsType<HttpUnauthorizedResult>(Call<LevelController>(Add, "Name=Phó hiệu trưởng", "Value=4"));
+            Assert.IsType<HttpUnauthorizedResult>(Call<LevelController>(Update, "ID=2", "Name=Phó hiệu trưởng", "Value=3"));
 
             app.SignInAs("teacher");
             Assert.IsType<HttpUnauthorizedResult>(Call<LevelController>("EditModesDeletePartial", "ID=2"));

@@ -58,9 +58,10 @@ namespace TELRANOR.Tests
         }
 
         [Fact]
-        public async Task Deactivate_reactivate_and_delete_need_their_role()
+        public async Task Add_and_edit_need_a_sign_in_and_deactivate_reactivate_and_delete_their_role()
         {
             app.NewRequest("http://localhost/MenuGroup");
+            Assert.False(Allowed("EditModesAddNewPartial") || Allowed("EditModesUpdatePartial"));
             app.SignInAs("giaovien", "RemoveMenuGroup");
             Assert.True(Allowed("RemoveData"));
             Assert.False(Allowed("ActiveData"));

@@ -36,6 +36,7 @@ namespace TELRANOR.Web.Controllers
             var modelVm = _mapper.Map<IEnumerable<LevelViewModel>>(model);
             return PartialView("GridLevelPartial", modelVm);
         }
+        [Authorize]
         public ActionResult EditModesAddNewPartial(LevelViewModel levelViewModel, bool active)
         {
             if (!ModelState.IsValid)
@@ -82,6 +83,7 @@ namespace TELRANOR.Web.Controllers
                 return GridLevelPartial(active);
             }
         }
+        [Authorize]
         public ActionResult EditModesUpdatePartial(LevelViewModel levelViewModel, bool active)
         {
             if (!ModelState.IsValid)

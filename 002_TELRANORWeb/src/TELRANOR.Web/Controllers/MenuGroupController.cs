@@ -35,6 +35,7 @@ namespace TELRANOR.Web.Controllers
             var modelVm = _mapper.Map<IEnumerable<MenuGroupViewModel>>(model);
             return PartialView("GridMenuGroupPartial", modelVm);
         }
+        [Authorize]
         public ActionResult EditModesAddNewPartial(MenuGroupViewModel menuGroupViewModel, bool active)
         {
             if (!ModelState.IsValid)
@@ -77,6 +78,7 @@ namespace TELRANOR.Web.Controllers
                 return GridMenuGroupPartial(active);
             }
         }
+        [Authorize]
         public ActionResult EditModesUpdatePartial(MenuGroupViewModel menuGroupViewModel, bool active)
         {
             if (!ModelState.IsValid)
@@ -178,6 +180,11 @@ namespace TELRANOR.Web.Controllers
             try
             {
                 var product = _menuGroupService.GetById(menuGroupViewModel.ID);
+                if (product == null)
+                {
+                    ViewData["EditError"] = "Không tồn tại dữ liệu này";
+                    return GridMenuGroupPartial(active);
+                }
                 product.Active = false;
                 product.ActiveDate = DateTime.Now;
                 product.ActiveBy = User.Identity.Name;

@@ -172,6 +172,7 @@ namespace TELRANOR.Web.Controllers
         }
 
         [Authorize]
+        [HttpPost]
         public ActionResult RemoveData(int id, bool active)
         {
             try
