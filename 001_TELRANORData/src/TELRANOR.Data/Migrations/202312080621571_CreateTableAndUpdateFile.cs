@@ -90,9 +90,9 @@ namespace TELRANOR.Data.Migrations
                     })
                 .PrimaryKey(t => t.ID);
             
-            AddColumn("dbo.Files", "TypeLibraryId", c => c.Int(nullable: false));
-            AddColumn("dbo.Files", "TypeBookId", c => c.Int(nullable: false));
-            AddColumn("dbo.Files", "TypeLessonId", c => c.Int(nullable: false));
+            AddColumn("dbo.Files", "TypeLibraryId", c => c.Int());
+            AddColumn("dbo.Files", "TypeBookId", c => c.Int());
+            AddColumn("dbo.Files", "TypeLessonId", c => c.Int());
             CreateIndex("dbo.Files", "TypeLibraryId");
             CreateIndex("dbo.Files", "TypeBookId");
             CreateIndex("dbo.Files", "TypeLessonId");
