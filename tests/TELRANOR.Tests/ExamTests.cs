@@ -170,6 +170,10 @@ namespace TELRANOR.Tests
                 Assert.Equal(new[] { tests[1].ID }, db.ExamTests.Where(x => x.ExamId == exam).Select(x => x.TestId));
                 Assert.Empty(Questions(tests[0].ID));
             }
+            // a test added after a removal takes a code that no test of the set holds
+            Assert.Equal(0, (int)TestApp.Json(Controller().AddExam(exam, 1, new[] { 2 }, "Kiểm tra", 0, 45, "Trắc nghiệm", 7, 3))["result"]);
+            var names = ((IEnumerable<TestViewModel>)((PartialViewResult)Controller().LoadTestByExam(exam, 1)).Model).Select(t => t.Name).ToList();
+            Assert.Equal(names.Distinct(), names);
             var empty = NewExam();
             Assert.Equal("Chưa phân bổ cơ cấu đề", (string)TestApp.Json(Controller().AddExam(empty, 1, null, "x", 1, 1, "x", 1, 1))["message"]);
         }

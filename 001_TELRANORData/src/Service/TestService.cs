@@ -71,7 +71,8 @@ namespace TELRANOR.Service
         public Result GetCode(int examId, string examCode)
         {
             var prefix = examCode + "-";
-            var number = _testRepository.GetMulti(x => x.Name.StartsWith(prefix)).Count() + 1;
+            var number = _testRepository.GetMulti(x => x.Name.StartsWith(prefix)).ToList()
+                .Select(x => int.TryParse(x.Name.Substring(prefix.Length), out var n) ? n : 0).DefaultIfEmpty(0).Max() + 1;
             return new Result { Status = true, IDString = prefix + number.ToString("D3") };
         }
 
