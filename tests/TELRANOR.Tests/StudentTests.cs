@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Web.Mvc;
 using OfficeOpenXml;
 using TELRANOR.Model.Models;
@@ -103,6 +104,10 @@ namespace TELRANOR.Tests
             var districts = (List<District>)((PartialViewResult)Students().ComboboxDistrictPartital(1)).Model;
             Assert.Equal("Quận Ba Đình", districts.Single().Name);
             Assert.Equal("Phường Phúc Xá", ((List<Ward>)((PartialViewResult)Students().ComboboxWardPartital(1)).Model).Single().Name);
+
+            // the page opens while no grade group is active
+            using (var db = app.Db()) { db.GradeGroups.Single().Active = false; db.SaveChanges(); }
+            Assert.IsType<ViewResult>(Students().Index());
         }
 
         [Fact]
@@ -212,10 +217,16 @@ namespace TELRANOR.Tests
 
             Assert.Equal(0, (int)TestApp.Json(SubClass().UpLevelGrade(1, 2))["Status"]);
             using (var db = app.Db()) Assert.Equal(1, db.StudentGrades.Count(x => x.Grade.Name == "Lớp 11A2"));
+
+            // in the new year, the students without a class of that year are free, whatever class they had before
+            Grade next;
+            using (var db = app.Db()) next = db.Grades.Single(x => x.Name == "Lớp 11A2");
+            free = (List<Student>)((PartialViewResult)SubClass().LoadStudentOtherGrade(next.ScholasticId, next.ID)).ViewBag.StudentData;
+            Assert.Equal(new[] { "HS001", "HS002" }, free.Select(x => x.Code));
         }
 
         [Fact]
-        public void The_class_assignment_import_checks_each_code()
+        public async Task The_class_assignment_import_checks_each_code()
         {
             SchoolData.AddStudent(app, "HS001", "Nguyễn Văn An", "05/03/2010");
             SchoolData.AddStudent(app, "HS002", "Trần Thị Bình", "07/08/2010");
@@ -239,6 +250,13 @@ namespace TELRANOR.Tests
             Assert.Equal(1, (int)read.Invoke(SubClass(), args));
             Assert.Equal("Năm học này học sinh NGUYỄN VĂN AN đã được chia lớp, dòng 3<br>Thông tin học sinh chưa tồn tại, dòng 4<br>Mã học sinh trống, dòng 5<br>", (string)args[3]);
             using (var db = app.Db()) Assert.True(db.StudentGrades.Any(x => x.StudentId == 2 && x.GradeId == 2 && x.Active));
+
+            // a file name sent with its folder is saved in the upload folder under its own name
+            using (var web = new WebRoot())
+            {
+                var upload = web.Use(app, SubClass(), new { scholastic = 1, grade = 2 }, WebRoot.File("Lop10/XepLop.xlsx", System.IO.File.ReadAllBytes(path)));
+                Assert.StartsWith("Năm học này học sinh TRẦN THỊ BÌNH đã được chia lớp, dòng 2", (string)TestApp.Json(await upload.UploadFiles())["Notication"]);
+            }
             System.IO.File.Delete(path);
         }
     }

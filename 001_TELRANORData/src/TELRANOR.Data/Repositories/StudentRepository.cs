@@ -25,7 +25,7 @@ namespace TELRANOR.Data.Repositories
 
         public IEnumerable<Student> GetByOtherGrade(int scholastic, int grade)
         {
-            var by = DbContext.StudentGrades.Where(g =>  g.Active == true);
+            var by = DbContext.StudentGrades.Where(g =>  g.Active == true && (g.GradeId == grade || g.Grade.ScholasticId == scholastic));
 
             List<int> listIdStudent = by.Select(x => x.StudentId).ToList();
 

@@ -542,7 +542,7 @@ namespace TELRANOR.Web.Controllers
 
                     var nameFile = fname + Guid.NewGuid() + ".xlsx";
                     fname = Path.Combine(gdProject, nameFile);
-                    using (var sourceStream = System.IO.File.Open(ProductExportFile, FileMode.Open))
+                    using (var sourceStream = System.IO.File.OpenRead(ProductExportFile))
                     {
                         using (var destinationStream =
                             System.IO.File.Create(Path.Combine(gdProject, nameFile)))
@@ -590,15 +590,22 @@ namespace TELRANOR.Web.Controllers
                     }
 
                     string path = Path.Combine(Server.MapPath("~/Content/Upload/Import/Student/"),
-                        fileUpload.FileName);
+                        Path.GetFileName(fileUpload.FileName));
                     fileUpload.SaveAs(path);
 
-                    // Read excel and get data
-                    int res = ReadQuestionFromExcel(path, int.Parse(scholastic), int.Parse(grade),
-                        out var studentQuestionImport);
-
-                    // delete the file after import success!!!
-                    System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Student/" + fileUpload.FileName));
+                    int res;
+                    string studentQuestionImport;
+                    try
+                    {
+                        // Read excel and get data
+                        res = ReadQuestionFromExcel(path, int.Parse(scholastic), int.Parse(grade),
+                            out studentQuestionImport);
+                    }
+                    finally
+                    {
+                        // delete the file after the import, whether it succeeded or not
+                        System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Student/" + Path.GetFileName(fileUpload.FileName)));
+                    }
 
                     if (res == 0)
                     {

@@ -63,7 +63,7 @@ namespace TELRANOR.Web.Controllers
             IEnumerable<GradeGroup> gradeGroups = _gradeGroupService.GetAllByActive(true);
 
             ViewBag.GradeGroupData = gradeGroups.ToList();
-            ViewBag.FristGradeGroupData = gradeGroups.FirstOrDefault().ID;
+            ViewBag.FristGradeGroupData = gradeGroups.FirstOrDefault()?.ID;
             List<Grade> grades = _gradeService.GetAllByActive(true).ToList();
             if (scholastics.Count() > 0)
             {
@@ -99,8 +99,9 @@ namespace TELRANOR.Web.Controllers
                 var studentViewModels = _mapper.Map<IEnumerable<Student>, IEnumerable<StudentViewModel>>(students);
                 return PartialView("GridStudentPartial", studentViewModels);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                ViewData["EditError"] = ex.Message;
             }
             return PartialView("GridStudentPartial");
         }
@@ -134,7 +135,7 @@ namespace TELRANOR.Web.Controllers
             {
             }
 
-            return PartialView("ComboboxProvincePartital");
+            return PartialView("ComboboxDistrictPartital");
         }
 
         [Authorize]
@@ -202,7 +203,8 @@ namespace TELRANOR.Web.Controllers
                         ActiveBy = User.Identity.Name
                     };
 
-                    if (_studentGradeService.Add(studentGrade).Status)
+                    Result resultGrade = _studentGradeService.Add(studentGrade);
+                    if (resultGrade.Status)
                     {
                         return Json(new
                         {
@@ -210,10 +212,11 @@ namespace TELRANOR.Web.Controllers
                             mesasge = $"Thêm mới thành công"
                         }, JsonRequestBehavior.DenyGet);
                     }
+                    _studentService.Delete(result.ID);
                     return Json(new
                     {
                         code = -1,
-                        mesasge = result.Notication
+                        mesasge = resultGrade.Notication
                     }, JsonRequestBehavior.DenyGet);
                 }
                 return Json(new
@@ -453,7 +456,7 @@ namespace TELRANOR.Web.Controllers
                     }
                     var exportFileName = fileNameDown + Guid.NewGuid().ToString() + ".xlsx";
                     string fname = Path.Combine(path1, exportFileName);
-                    using (FileStream sourceStream = System.IO.File.Open(path, FileMode.Open))
+                    using (FileStream sourceStream = System.IO.File.OpenRead(path))
                     using (FileStream destinationStream = System.IO.File.Create(Path.Combine(path1, exportFileName)))
                         await sourceStream.CopyToAsync(destinationStream);
 
@@ -597,8 +600,16 @@ namespace TELRANOR.Web.Controllers
                     string uploadFileName = Path.GetFileName(file.FileName);
                     var path = Path.Combine(Server.MapPath("~/Content/Upload/Import/Student/"), uploadFileName);
                     file.SaveAs(path);
-                    var query = await Task.FromResult(ReadQuestionFromExcel(path, int.Parse(idGrade), out string errorStudentImportData));
-                    System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Student/" + uploadFileName));
+                    int query;
+                    string errorStudentImportData;
+                    try
+                    {
+                        query = await Task.FromResult(ReadQuestionFromExcel(path, int.Parse(idGrade), out errorStudentImportData));
+                    }
+                    finally
+                    {
+                        System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Student/" + uploadFileName));
+                    }
                     if (query == 0)
                     {
                         return Json(new
@@ -846,6 +857,7 @@ namespace TELRANOR.Web.Controllers
         public ActionResult GridStudent(int id)
         {
             Grade gradeData = _gradeService.GetById(id);
+            if (gradeData == null) return HttpNotFound();
             ViewBag.NameGrade = gradeData.Name;
             ViewBag.DataGrade = _gradeService.GetAllByScholastic(gradeData.ScholasticId).ToList();
             return View();
