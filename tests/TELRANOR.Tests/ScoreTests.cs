@@ -60,6 +60,10 @@ namespace TELRANOR.Tests
         [Fact]
         public void Opening_a_term_creates_the_missing_rows_once_and_search_filters_them()
         {
+            var page = SchoolData.Controller<ScoreController>(app);
+            app.Context.Request.Cookies.Remove("Course");                 // no course given at sign-in
+            Assert.IsType<ViewResult>(page.Index());
+
             Assert.Equal("Toán", ((List<CourseViewModel>)((PartialViewResult)Controller<ScoreController>().LoadCourseByGrade(1)).ViewBag.CourseScoreFilterData).Single().Name);
 
             var rows = Rows(Controller<ScoreController>().LoadDataScoreHKI(1, 1));
@@ -72,6 +76,12 @@ namespace TELRANOR.Tests
             Assert.Equal("TRẦN THỊ BÌNH", Rows(Controller<ScoreController>().SearchDataScoreCN(" bình ", 1, 1)).Single().FullName);
             Assert.Equal("HS001", Rows(Controller<ScoreController>().SearchDataScoreCN("hs001", 1, 1)).Single().Code);
             Assert.Equal("Không tồn tại dữ liệu điểm thi này", (string)TestApp.Json(Controller<ScoreController>().UpdateScore(99, "PointDDGGK", 5))["Message"]);
+
+            // marks are posted, and only for a course given to the user
+            Assert.True(typeof(ScoreController).GetMethod("UpdateScore").IsDefined(typeof(HttpPostAttribute), false));
+            SessionHelper.Information.Courses.Clear();
+            Assert.Equal("Không tồn tại dữ liệu điểm thi này", (string)TestApp.Json(Controller<ScoreController>().UpdateScore(rows[0].ID, "PointDDGGK", 5))["Message"]);
+            Assert.Null(Row(1, TypeScore.HK1).PointDDGGK);
         }
 
         [Fact]

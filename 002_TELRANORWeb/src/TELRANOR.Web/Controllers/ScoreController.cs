@@ -59,7 +59,7 @@ namespace TELRANOR.Web.Controllers
                         ViewBag.SubClassFilterData = listGrade.ToList();
                         ViewBag.SubClassFilterDataID = listGrade.FirstOrDefault().ID;
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.TryParse(HttpContext.Request.Cookies["Course"]?.Value, out int course) ? course : 0, (int)TypeScore.HK1);
                         if (listScore.Count() > 0)
                         {
                             var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -679,12 +679,13 @@ namespace TELRANOR.Web.Controllers
         }
 
         [Authorize]
+        [HttpPost]
         public ActionResult UpdateScore(int id, string name, decimal point)
         {
             try
             {
                 var score = _scoreService.GetById(id);
-                if (score != null)
+                if (score != null && SessionHelper.Information.Courses.Any(x => x.ID == score.CourseId))
                 {
                     int integer = 2;
                     int denominator = 3;
