@@ -50,6 +50,13 @@ namespace TELRANOR.Tests
             Assert.IsType<ViewResult>(await controller.Index(question));
             Assert.Equal(question, (string)controller.ViewBag.Text);
             Assert.StartsWith("Về “" + question + "”", (string)controller.ViewBag.Answer);
+
+            // the page shows why the content API did not answer
+            Environment.SetEnvironmentVariable("TELRANOR_CHAT_URL", "http://127.0.0.1:1/");
+            controller = app.Controller<ChatController>();
+            var result = Assert.IsType<ViewResult>(await controller.Index(question));
+            Assert.Equal("", result.ViewName);
+            Assert.NotNull(result.ViewData["EditError"]);
         }
     }
 }

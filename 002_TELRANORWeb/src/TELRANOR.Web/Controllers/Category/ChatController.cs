@@ -46,7 +46,8 @@ namespace TELRANOR.Web.Controllers.Category
             }
             catch(Exception ex)
             {
-                return View(ex.ToString());
+                ViewData["EditError"] = ex.Message;
+                return View();
             }
         }
     }
