@@ -93,7 +93,7 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         public ActionResult EditModesAddNewPartial(PuzzleViewModel puzzleViewModel)
         {
-            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"].Value);
+            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
             if (string.IsNullOrWhiteSpace(puzzleViewModel.Suggest))
             {
                 ViewData["EditError"] = "Vui lòng nhập gợi ý.";
@@ -182,7 +182,7 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         public ActionResult EditModesUpdatePartial(PuzzleViewModel puzzleViewModel)
         {
-            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"].Value);
+            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
             if (string.IsNullOrWhiteSpace(puzzleViewModel.Suggest))
             {
                 ViewData["EditError"] = "Vui lòng nhập gợi ý.";
@@ -248,6 +248,15 @@ namespace TELRANOR.Web.Controllers
                     return GridPuzzleSessionPartital(GetCookie);
                 }
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                vdc.Dispose();
+            }
+            base.Dispose(disposing);
         }
 
     }
