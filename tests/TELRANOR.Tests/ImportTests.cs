@@ -52,12 +52,13 @@ namespace TELRANOR.Tests
                 "Ngữ văn 6/Bài 2/Tranh.png",
                 "Ngữ văn 6/Bài 2/Bài hát.mp3",
                 "Ngữ văn 6/Bài 2/Sách.pdf",
-                "Ngữ văn 6/Bài 2/Ghi chú.txt"));
+                "Ngữ văn 6/Bài 2/Ghi chú.txt",
+                "Ngữ văn 6/Bài 2/Cài đặt.exe"));
 
             Assert.True((bool)json["Status"]);
             Assert.Equal("Tải lên thành công 7 dòng dữ liệu.", (string)json["Message"]);
             Assert.Equal("1. Ngữ văn 6</br> - Kết nối tri thức với cuộc sống</br> &nbsp;&nbsp;&nbsp;Bài 1.docx</br> &nbsp;&nbsp;&nbsp;Bài 1.pptx</br> - Bài 2</br> "
-                + "&nbsp;&nbsp;&nbsp;Đọc thơ.mp4</br> &nbsp;&nbsp;&nbsp;Tranh.png</br> &nbsp;&nbsp;&nbsp;Bài hát.mp3</br> &nbsp;&nbsp;&nbsp;Sách.pdf</br> &nbsp;&nbsp;&nbsp;Ghi chú.txt</br> ",
+                + "&nbsp;&nbsp;&nbsp;Đọc thơ.mp4</br> &nbsp;&nbsp;&nbsp;Tranh.png</br> &nbsp;&nbsp;&nbsp;Bài hát.mp3</br> &nbsp;&nbsp;&nbsp;Sách.pdf</br> &nbsp;&nbsp;&nbsp;Ghi chú.txt</br> &nbsp;&nbsp;&nbsp;Cài đặt.exe</br> ",
                 (string)json["MessageErrorUpload"]);
             Assert.False(Directory.Exists(web.MapPath("~/Temp")) && Directory.EnumerateFileSystemEntries(web.MapPath("~/Temp")).Any());
             using (var db = app.Db())
@@ -66,7 +67,7 @@ namespace TELRANOR.Tests
                 Assert.Equal(new[] { "Bài 2:True", "Sách tham khảo:False" }, topics.Select(x => x.Name + ":" + x.Active));
                 // Word: lesson plan "Kế hoạch bài dạy" (1), PowerPoint: "Bài giảng điện tử" (3), under the book type of the folder
                 Assert.Equal(new[] { "Bài 1:1:1", "Bài 1:1:3" }, db.FileBooks.OrderBy(x => x.ID).ToList().Select(x => x.Name + ":" + x.TypeBookId + ":" + x.TypeLessonId));
-                // video 1, image 2 (with a thumbnail), audio 3, PDF 4 (in the reference books), anything else 7
+                // video 1, image 2 (with a thumbnail), audio 3, PDF 4 (in the reference books), Excel and text 7; no program
                 var library = db.FileLibraries.OrderBy(x => x.ID).ToList();
                 var bai2 = topics[0].ID;
                 var reference = topics[1].ID;

@@ -309,6 +309,7 @@ namespace TELRANOR.Web.Controllers
                 string[] FileExtensionsExcel = { ".xls", ".xlsm", ".xlsx", ".xlt", ".xltm", ".xltx", ".xla", ".xll", ".xlm" };
                 string[] FileExtensionsWord = { ".doc", ".docx" };
                 string[] FileExtensionsPDF = { ".pdf" };
+                string[] FileExtensionsText = { ".txt" };
                 string filelName = file.FileName;
 
                 double fileSize = file.ContentLength;
@@ -368,7 +369,7 @@ namespace TELRANOR.Web.Controllers
                     };
                     status = _fileBookService.Add(objBook).Status;
                 }
-                else
+                else if (FileExtensionsImage.Concat(FileExtensionsVideo).Concat(FileExtensionsAudio).Concat(FileExtensionsPDF).Concat(FileExtensionsExcel).Concat(FileExtensionsText).Contains(Path.GetExtension(file.FileName).ToLower()))
                 {
                     if (Array.IndexOf(FileExtensionsImage, Path.GetExtension(file.FileName).ToLower()) != -1)
                     {
