@@ -75,12 +75,12 @@ namespace TELRANOR.Data.Infrastructure
 
         public virtual IEnumerable<T> GetAll(string[] includes = null)
         {
-            return Query(includes).AsQueryable();
+            return Query(includes);
         }
 
         public virtual IEnumerable<T> GetMulti(Expression<Func<T, bool>> predicate, string[] includes = null)
         {
-            return Query(includes).Where<T>(predicate).AsQueryable<T>();
+            return Query(includes).Where<T>(predicate);
         }
 
         public bool CheckContains(Expression<Func<T, bool>> predicate)

@@ -1,5 +1,3 @@
-using System;
-using System.Data.Entity.Migrations;
 namespace TELRANOR.Data.Migrations
 {
     using System;

@@ -14,7 +14,7 @@ namespace TELRANOR.Data.Repositories
 
         public IEnumerable<ApplicationRole> GetListRoleByGroupId(int groupId)
         {
-            var ListGroup = DbContext.ApplicationRoles
+            var roles = DbContext.ApplicationRoles
                 .Join(DbContext.ApplicationRoleGroups,
                     g => g.Id,
                     ug => ug.RoleId,
@@ -22,7 +22,7 @@ namespace TELRANOR.Data.Repositories
                 .Where(h => h.ug.GroupId == groupId)
                 .Select(h => h.g);
 
-            return ListGroup;
+            return roles;
         }
     }
 }

@@ -57,7 +57,7 @@ namespace TELRANOR.Data.Repositories
     {
         IEnumerable<Student> GetStudentByGrade(int grade, bool active);
 
-        IEnumerable<Student> GetAllByListStudentAndScholastic(List<int> student, int scholastic);
+        IEnumerable<Student> GetAllByListStudentAndScholastic(List<int> studentIds, int scholastic);
 
         StudentGrade GetStudentAndGrade(int student, int grade);
     }

@@ -14,7 +14,7 @@ namespace TELRANOR.Data.Repositories
 
         public IEnumerable<Student> GetStudentByGrade(int grade, bool active)
         {
-            var studentGrades = DbContext.Students
+            var students = DbContext.Students
                 .Join(DbContext.StudentGrades,
                     g => g.ID,
                     ug => ug.StudentId,
@@ -22,22 +22,22 @@ namespace TELRANOR.Data.Repositories
                 .Where(h => h.ug.GradeId == grade && h.ug.Active == active)
                 .Select(h => h.g);
 
-            var result = studentGrades.ToList();
+            var result = students.ToList();
 
             return result;
         }
 
-        public IEnumerable<Student> GetAllByListStudentAndScholastic(List<int> student, int scholastic)
+        public IEnumerable<Student> GetAllByListStudentAndScholastic(List<int> studentIds, int scholastic)
         {
-            var studentGrades = DbContext.StudentGrades
+            var students = DbContext.StudentGrades
                 .Join(DbContext.Students,
                     g => g.StudentId,
                     st => st.ID,
                     (g, st) => new { g, st })
-                .Where(h => h.g.Grade.ScholasticId == scholastic && h.g.Active == true && student.Contains(h.g.StudentId))
+                .Where(h => h.g.Grade.ScholasticId == scholastic && h.g.Active == true && studentIds.Contains(h.g.StudentId))
                 .Select(h => h.st);
 
-            return studentGrades;
+            return students;
         }
 
         public StudentGrade GetStudentAndGrade(int student, int grade)

@@ -14,9 +14,9 @@ namespace TELRANOR.Data.Repositories
 
         public IEnumerable<Student> GetByGrade(int grade)
         {
-            var by = DbContext.StudentGrades.Where(g => g.GradeId == grade && g.Active == true);
+            var studentGrades = DbContext.StudentGrades.Where(g => g.GradeId == grade && g.Active == true);
 
-            List<int> listIdStudent = by.Select(x => x.StudentId).ToList();
+            List<int> listIdStudent = studentGrades.Select(x => x.StudentId).ToList();
 
             var result = DbContext.Students.Where(g => listIdStudent.Contains(g.ID));
 
@@ -25,9 +25,9 @@ namespace TELRANOR.Data.Repositories
 
         public IEnumerable<Student> GetByOtherGrade(int scholastic, int grade)
         {
-            var by = DbContext.StudentGrades.Where(g =>  g.Active == true && (g.GradeId == grade || g.Grade.ScholasticId == scholastic));
+            var studentGrades = DbContext.StudentGrades.Where(g =>  g.Active == true && (g.GradeId == grade || g.Grade.ScholasticId == scholastic));
 
-            List<int> listIdStudent = by.Select(x => x.StudentId).ToList();
+            List<int> listIdStudent = studentGrades.Select(x => x.StudentId).ToList();
 
             var result = DbContext.Students.Where(g => !listIdStudent.Contains(g.ID));
 
