@@ -2,7 +2,7 @@
 # TELRANOR: ./run.sh test | ./run.sh start [port] | ./run.sh stop
 set -euo pipefail
 ROOT="$(cd "$(dirname "$0")" && pwd)"
-WEB="$ROOT/002_TELRANORWeb"
+WEB="$ROOT/TELRANOR.Web"
 STATE="${TMPDIR:-/tmp}/telranor-run"
 
 install_deps() {
@@ -58,7 +58,7 @@ http {
         listen 127.0.0.1:$port;
         client_max_body_size 50m;
         root $WEB;
-        location ~* ^/(bin|obj|App_Data|src)/ { return 404; }
+        location ~* ^/(bin|obj|App_Data|Controllers)/ { return 404; }
         location / {
             fastcgi_pass 127.0.0.1:$fport;
             include /etc/nginx/fastcgi_params;

@@ -26,7 +26,7 @@ namespace TELRANOR.Tests
                 typeof(RutherfordController), typeof(SacarozoController), typeof(TinhbotController), typeof(MagnetController),
                 typeof(SongamtrongnuocController), typeof(SongamchatkhiController), typeof(SongamchatranController)
             };
-            var views = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_TELRANORWeb/Views"));
+            var views = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TELRANOR.Web/Views"));
             foreach (var type in pages)
             {
                 var name = type.Name.Replace("Controller", "");

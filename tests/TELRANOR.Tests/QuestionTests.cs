@@ -189,7 +189,7 @@ INSERT INTO UserCourses (UserId,CourseId) VALUES ('a0000000-0000-0000-0000-00000
 
         private static string Template(string name)
         {
-            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_TELRANORWeb/Content/Template", name));
+            return Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TELRANOR.Web/Content/Template", name));
         }
 
         private int Import(string template, int type, object[][] rows, out int answers, out string errors)

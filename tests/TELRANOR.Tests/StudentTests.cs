@@ -157,7 +157,7 @@ namespace TELRANOR.Tests
         public void The_student_import_adds_good_rows_to_the_class_and_reports_bad_ones()
         {
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
-            using (var package = new ExcelPackage(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../002_TELRANORWeb/Content/Template/TemplateStudent.xlsx"))))
+            using (var package = new ExcelPackage(new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../TELRANOR.Web/Content/Template/TemplateStudent.xlsx"))))
             {
                 var sheet = package.Workbook.Worksheets[0];
                 string[][] rows =
