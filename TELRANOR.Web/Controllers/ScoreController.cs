@@ -3,7 +3,6 @@ using DevExpress.XtraPrinting;
 using TELRANOR.Model.Models;
 using TELRANOR.Service;
 using TELRANOR.Web.Common;
-using TELRANOR.Web.Filters;
 using TELRANOR.Web.Models;
 using TELRANOR.Web.Report;
 using System;

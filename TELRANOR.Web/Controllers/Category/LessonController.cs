@@ -1,5 +1,4 @@
 using AutoMapper;
-using TELRANOR.Common;
 using TELRANOR.Model.Models;
 using TELRANOR.Service;
 using TELRANOR.Web.App_Start;

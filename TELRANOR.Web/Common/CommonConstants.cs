@@ -1,4 +1,0 @@
-// LessonController imports this namespace; it calls nothing from it.
-namespace TELRANOR.Common
-{
-}
