@@ -411,7 +411,7 @@ namespace TELRANOR.Web.Controllers
         public ActionResult EditModesUpdateExamLevelPartial(ExamLevelViewModel examLevelViewModel, int exam, int course, int topic)
         {
             //check tính điểm
-            int value = 1;
+            int minSumPoint = 1;
             try
             {
 
@@ -423,7 +423,7 @@ namespace TELRANOR.Web.Controllers
                 }
                 if (examLevelViewModel.TypePoint == 1)
                 {
-                    if (examLevelViewModel.SumPoint < value)
+                    if (examLevelViewModel.SumPoint < minSumPoint)
                     {
                         ViewData["EditError"] = "Bạn chọn tính điểm theo tổng điểm, tổng điểm nhập không đúng";
                         return GridExamLevelPartial(exam, course);
@@ -549,7 +549,7 @@ namespace TELRANOR.Web.Controllers
         public ActionResult EditModesAddNewExamLevelEditPartial(ExamLevelViewModel examLevelViewModel, int exam, int course, int topic)
         {
             //check tính điểm
-            int value = 1;
+            int minSumPoint = 1;
             try
             {
                 var olddataquestion = _examService.GetExamLevelByExam(true, examLevelViewModel.ExamId, examLevelViewModel.LevelId);
@@ -560,7 +560,7 @@ namespace TELRANOR.Web.Controllers
                 }
                 if (examLevelViewModel.TypePoint == 1)
                 {
-                    if (examLevelViewModel.SumPoint < value)
+                    if (examLevelViewModel.SumPoint < minSumPoint)
                     {
                         ViewData["EditError"] = "Bạn chọn tính điểm theo tổng điểm, tổng điểm nhập không đúng";
                         return GridExamLevelEditPartial(exam, course);
@@ -641,7 +641,7 @@ namespace TELRANOR.Web.Controllers
         public ActionResult EditModesUpdateExamLevelEditPartial(ExamLevelViewModel examLevelViewModel, int exam, int course, int topic)
         {
             //check tính điểm
-            int value = 1;
+            int minSumPoint = 1;
             try
             {
                 var old_entity = _examService.GetExamLevelById(examLevelViewModel.ID);
@@ -652,7 +652,7 @@ namespace TELRANOR.Web.Controllers
                 }
                 if (examLevelViewModel.TypePoint == 1)
                 {
-                    if (examLevelViewModel.SumPoint < value)
+                    if (examLevelViewModel.SumPoint < minSumPoint)
                     {
                         ViewData["EditError"] = "Bạn chọn tính điểm theo tổng điểm, tổng điểm nhập không đúng";
                         return GridExamLevelEditPartial(exam, course);
@@ -792,11 +792,11 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                string Id = "TEST";
+                string code = "TEST";
                 var checkcode = _examService.GetCode(topic);
                 if (checkcode.Status)
                 {
-                    Id = checkcode.IDString;
+                    code = checkcode.IDString;
                 }
                 else
                 {
@@ -809,7 +809,7 @@ namespace TELRANOR.Web.Controllers
                 var examadd = new Exam
                 {
                     Name = "TEST",
-                    Code = Id,
+                    Code = code,
                     NumberTest = 0,
                     Time = 0
                 };
@@ -1104,22 +1104,22 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var listid = _questionService.GetIdQuestionbyTest(id);
-                List<Question> lstid = new List<Question>();
+                var questionIds = _questionService.GetIdQuestionbyTest(id);
+                List<Question> questions = new List<Question>();
                 var coures = _courseService.GetById(course);
                 var school = _schoolService.GetByCourse(course);
-                foreach (var item in listid)
+                foreach (var item in questionIds)
                 {
                     var question = _questionService.GetById(item);
-                    lstid.Add(question);
+                    questions.Add(question);
                 }
-                if (lstid.Count() > 0 && school != null && coures != null)
+                if (questions.Count() > 0 && school != null && coures != null)
                 {
-                    ViewBag.QuestionDetailData = lstid;
-                    List<int> questionId = lstid.ToList().Select(x => x.ID).ToList();
+                    ViewBag.QuestionDetailData = questions;
+                    List<int> loadedQuestionIds = questions.ToList().Select(x => x.ID).ToList();
                     //lay type question group
-                    var typequestion = lstid.ToList().Select(x => x.TypeQuestion).Distinct();
-                    var Levelquestion = lstid.ToList().Select(x => x.LevelQuestion).Distinct();
+                    var typequestion = questions.ToList().Select(x => x.TypeQuestion).Distinct();
+                    var Levelquestion = questions.ToList().Select(x => x.LevelQuestion).Distinct();
                     var examLevel = _examService.GetAllExamLevelByExam(true, exam).ToList();
                     var examLevelEssay = _questionEssayService.GetAllQuestionEssayByExam(true, exam).ToList();
                     List<TypeQuestionGlobal> TypeQuestionGlobalGroup = new List<TypeQuestionGlobal>();
@@ -1128,7 +1128,7 @@ namespace TELRANOR.Web.Controllers
                     //tinh so cac diem
                     foreach (var item in typequestion)
                     {
-                        var resultby = lstid.ToList().Where(x => x.TypeId == item.ID).ToList();
+                        var resultby = questions.ToList().Where(x => x.TypeId == item.ID).ToList();
                         var ponitsum = resultby.Sum(x => x.Point);
                         //xác dinh loai tu luan
 
@@ -1158,7 +1158,7 @@ namespace TELRANOR.Web.Controllers
                     //lay diem của ccacs thanh phan cau hoi
                     foreach (var item in Levelquestion)
                     {
-                        var resultby = lstid.ToList().Where(x => x.LevelId == item.ID).ToList();
+                        var resultby = questions.ToList().Where(x => x.LevelId == item.ID).ToList();
                         var ponitsum = resultby.Sum(x => x.Point);
                         int typescore = 0;
                         var question = _mapper.Map<IEnumerable<Question>, IEnumerable<QuestionViewModel>>(resultby);
@@ -1176,7 +1176,7 @@ namespace TELRANOR.Web.Controllers
                     }
 
                     //lay ket qua cua data
-                    var lstansweruser = _answerService.GetAllByListQuestion(questionId);
+                    var lstansweruser = _answerService.GetAllByListQuestion(loadedQuestionIds);
                     if (lstansweruser.Count() > 0)
                     {
                         var resultview = _mapper.Map<IEnumerable<Answer>, IEnumerable<AnswerViewModel>>(lstansweruser);
@@ -1199,7 +1199,7 @@ namespace TELRANOR.Web.Controllers
                         ViewBag.ShoolData = school;
                         //asscending
                         ViewBag.TypeQuestionData = TypeQuestionGlobalGroup.OrderBy(x => x.DisplayOrder).ToList();
-                        ViewBag.ChildQuestion = lstid;
+                        ViewBag.ChildQuestion = questions;
                         ViewBag.LevelQuestionData = LevelQuestionGlobalGroup.OrderBy(x => x.DisplayOrder).ToList();
                         //lay diem theo dữ liệu da luu lai
                         Exam ExamView = _examService.GetById(exam);
@@ -1231,22 +1231,22 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var listid = _questionService.GetIdQuestionbyTest(id);
-                List<Question> lstid = new List<Question>();
+                var questionIds = _questionService.GetIdQuestionbyTest(id);
+                List<Question> questions = new List<Question>();
                 var coures = _courseService.GetById(course);
                 var school = _schoolService.GetByCourse(course);
-                foreach (var item in listid)
+                foreach (var item in questionIds)
                 {
                     var question = _questionService.GetById(item);
-                    lstid.Add(question);
+                    questions.Add(question);
                 }
-                if (lstid.Count() > 0 && school != null && coures != null)
+                if (questions.Count() > 0 && school != null && coures != null)
                 {
-                    ViewBag.QuestionDetailData = lstid;
-                    List<int> questionId = lstid.ToList().Select(x => x.ID).ToList();
+                    ViewBag.QuestionDetailData = questions;
+                    List<int> loadedQuestionIds = questions.ToList().Select(x => x.ID).ToList();
                     //lay type question group
-                    var typequestion = lstid.ToList().Select(x => x.TypeQuestion).Distinct();
-                    var Levelquestion = lstid.ToList().Select(x => x.LevelQuestion).Distinct();
+                    var typequestion = questions.ToList().Select(x => x.TypeQuestion).Distinct();
+                    var Levelquestion = questions.ToList().Select(x => x.LevelQuestion).Distinct();
                     var examLevel = _examService.GetAllExamLevelByExam(true, exam).ToList();
                     var examLevelEssay = _questionEssayService.GetAllQuestionEssayByExam(true, exam).ToList();
                     List<TypeQuestionGlobal> TypeQuestionGlobalGroup = new List<TypeQuestionGlobal>();
@@ -1255,7 +1255,7 @@ namespace TELRANOR.Web.Controllers
                     //tinh so cac diem
                     foreach (var item in typequestion)
                     {
-                        var resultby = lstid.ToList().Where(x => x.TypeId == item.ID).ToList();
+                        var resultby = questions.ToList().Where(x => x.TypeId == item.ID).ToList();
                         var ponitsum = resultby.Sum(x => x.Point);
                         //xác dinh loai tu luan
 
@@ -1285,7 +1285,7 @@ namespace TELRANOR.Web.Controllers
                     //lay diem của ccacs thanh phan cau hoi
                     foreach (var item in Levelquestion)
                     {
-                        var resultby = lstid.ToList().Where(x => x.LevelId == item.ID).ToList();
+                        var resultby = questions.ToList().Where(x => x.LevelId == item.ID).ToList();
                         var ponitsum = resultby.Sum(x => x.Point);
                         int typescore = 0;
 
@@ -1305,7 +1305,7 @@ namespace TELRANOR.Web.Controllers
                     }
 
                     //lay ket qua cua data
-                    var lstansweruser = _answerService.GetAllByListQuestion(questionId);
+                    var lstansweruser = _answerService.GetAllByListQuestion(loadedQuestionIds);
                     if (lstansweruser.Count() > 0)
                     {
                         var resultview = _mapper.Map<IEnumerable<Answer>, IEnumerable<AnswerViewModel>>(lstansweruser);
@@ -1328,7 +1328,7 @@ namespace TELRANOR.Web.Controllers
                         ViewBag.ShoolData = school;
                         //asscending
                         ViewBag.TypeQuestionData = TypeQuestionGlobalGroup.OrderBy(x => x.DisplayOrder).ToList();
-                        ViewBag.ChildQuestion = lstid;
+                        ViewBag.ChildQuestion = questions;
                         ViewBag.LevelQuestionData = LevelQuestionGlobalGroup.OrderBy(x => x.DisplayOrder).ToList();
                         //lay diem theo dữ liệu da luu lai
                         Exam ExamView = _examService.GetById(exam);
@@ -1439,8 +1439,8 @@ namespace TELRANOR.Web.Controllers
                 if (lstexamlevel.Count() > 0)
                 {
                     //xóa dữ liệu cũ
-                    var old_test = _testService.ClearAllTestByExam(exam.ID);
-                    if (old_test)
+                    var cleared = _testService.ClearAllTestByExam(exam.ID);
+                    if (cleared)
                     {
                         exam.Name = name;
                         exam.NumberTest = number;
@@ -1582,8 +1582,8 @@ namespace TELRANOR.Web.Controllers
                 var examById = _examService.GetById(exam);
                 if (test != null && examById != null)
                 {
-                    var old_test = _testService.ClearAllByTest(exam, id);
-                    if (old_test)
+                    var cleared = _testService.ClearAllByTest(exam, id);
+                    if (cleared)
                     {
                         examById.NumberTest = examById.NumberTest - 1;
                         //cap nhat

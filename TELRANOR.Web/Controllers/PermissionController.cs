@@ -126,8 +126,8 @@ namespace TELRANOR.Web.Controllers
             }
             try
             {
-                var userEmpoyeeId = _employeeService.GetById(employeeViewModel.ID);
-                if (userEmpoyeeId != null)
+                var employee = _employeeService.GetById(employeeViewModel.ID);
+                if (employee != null)
                 {
                     string code = "";
                     if (employeeViewModel.Code != null && employeeViewModel.Code.Length > 0)
@@ -138,21 +138,21 @@ namespace TELRANOR.Web.Controllers
                     var userEmployeeByCode = _employeeService.GetByCode(code);
 
                     var userEmployeeByFullNameBirthday = _employeeService.GetByFullNameAndBirthday(employeeViewModel.FullName, employeeViewModel.BirthDay);
-                    if (userEmployeeByCode != null && userEmployeeByCode.ID != userEmpoyeeId.ID)
+                    if (userEmployeeByCode != null && userEmployeeByCode.ID != employee.ID)
                     {
                         ViewData["EditError"] = "Đã tồn tại mã này: " + employeeViewModel.Code;
                         return GridEmployeePartial(active);
                     }
-                    if (userEmployeeByFullNameBirthday != null && userEmployeeByFullNameBirthday.ID != userEmpoyeeId.ID)
+                    if (userEmployeeByFullNameBirthday != null && userEmployeeByFullNameBirthday.ID != employee.ID)
                     {
                         ViewData["EditError"] = "Đã tồn tại thông tin này: " + employeeViewModel.FullName + " - " + employeeViewModel.BirthDay.ToString("dd/MM/yyyy");
                         return GridEmployeePartial(active);
                     }
-                    userEmpoyeeId.UpdateEmployee(employeeViewModel);
-                    userEmpoyeeId.FullName = userEmpoyeeId.FullName.ToUpper().Trim();
-                    userEmpoyeeId.UpdateDate = DateTime.Now;
-                    userEmpoyeeId.UpdateBy = User.Identity.Name;
-                    var rs = _employeeService.Update(userEmpoyeeId);
+                    employee.UpdateEmployee(employeeViewModel);
+                    employee.FullName = employee.FullName.ToUpper().Trim();
+                    employee.UpdateDate = DateTime.Now;
+                    employee.UpdateBy = User.Identity.Name;
+                    var rs = _employeeService.Update(employee);
                     if (rs.Status)
                     {
                         return GridEmployeePartial(active);
@@ -393,9 +393,9 @@ namespace TELRANOR.Web.Controllers
 
         public ActionResult GridApplicationGroupPartial()
         {
-            var applicationRole = _applicationGroupService.GetAll();
-            var applicationRoleVm = _mapper.Map<IEnumerable<ApplicationGroup>, IEnumerable<ApplicationGroupViewModel>>(applicationRole);
-            return PartialView("GridApplicationGroupPartial", applicationRoleVm);
+            var applicationGroups = _applicationGroupService.GetAll();
+            var applicationGroupVm = _mapper.Map<IEnumerable<ApplicationGroup>, IEnumerable<ApplicationGroupViewModel>>(applicationGroups);
+            return PartialView("GridApplicationGroupPartial", applicationGroupVm);
         }
         public ActionResult DropDownEditApplicationRolePartial()
         {
