@@ -72,10 +72,10 @@ namespace TELRANOR.Web.Controllers
 
             if (System.Web.HttpContext.Current.Request.Cookies["Course"] != null)
             {
-                List<Topic> t = _topicService.GetByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value)).ToList();
-                Topic tt = new Topic { ID = 0, Name = "Tất cả" };
-                t.Insert(0, tt);
-                ViewBag.TopicFilterData = t;
+                List<Topic> topics = _topicService.GetByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value)).ToList();
+                Topic allTopic = new Topic { ID = 0, Name = "Tất cả" };
+                topics.Insert(0, allTopic);
+                ViewBag.TopicFilterData = topics;
             }
 
             return View();
@@ -90,10 +90,10 @@ namespace TELRANOR.Web.Controllers
                 myCookie.Value = course.ToString();
                 myCookie.Expires = DateTime.Now.AddHours(8);
                 Response.Cookies.Add(myCookie);
-                List<Topic> t = _topicService.GetByCourse(course).ToList();
-                Topic tt = new Topic { ID = 0, Name = "Tất cả" };
-                t.Insert(0, tt);
-                ViewBag.TopicFilterData = t;
+                List<Topic> topics = _topicService.GetByCourse(course).ToList();
+                Topic allTopic = new Topic { ID = 0, Name = "Tất cả" };
+                topics.Insert(0, allTopic);
+                ViewBag.TopicFilterData = topics;
 
                 return PartialView("ComboboxTopicPartital");
             }
@@ -423,14 +423,14 @@ namespace TELRANOR.Web.Controllers
                         answerOne.CreateBy = User.Identity.Name;
                         answerOne.ActiveBy = User.Identity.Name;
 
-                        Result TypeOne = _answerService.Add(answerOne);
-                        if (TypeOne.Status == true)
+                        Result resultOne = _answerService.Add(answerOne);
+                        if (resultOne.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br> - Lỗi: " + TypeOne.Notication;
+                            numberAnswerError += "<br> - Lỗi: " + resultOne.Notication;
                         }
                     }
 
@@ -451,14 +451,14 @@ namespace TELRANOR.Web.Controllers
                         answerTwo.CreateBy = User.Identity.Name;
                         answerTwo.ActiveBy = User.Identity.Name;
 
-                        Result TypeTwo = _answerService.Add(answerTwo);
-                        if (TypeTwo.Status == true)
+                        Result resultTwo = _answerService.Add(answerTwo);
+                        if (resultTwo.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeTwo.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultTwo.Notication;
                         }
                     }
 
@@ -479,14 +479,14 @@ namespace TELRANOR.Web.Controllers
                         answerThree.CreateBy = User.Identity.Name;
                         answerThree.ActiveBy = User.Identity.Name;
 
-                        Result TypeThree = _answerService.Add(answerThree);
-                        if (TypeThree.Status == true)
+                        Result resultThree = _answerService.Add(answerThree);
+                        if (resultThree.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeThree.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultThree.Notication;
                         }
                     }
 
@@ -507,14 +507,14 @@ namespace TELRANOR.Web.Controllers
                         answerFour.CreateBy = User.Identity.Name;
                         answerFour.ActiveBy = User.Identity.Name;
 
-                        Result TypeFour = _answerService.Add(answerFour);
-                        if (TypeFour.Status == true)
+                        Result resultFour = _answerService.Add(answerFour);
+                        if (resultFour.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeFour.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultFour.Notication;
                         }
                     }
 
@@ -535,14 +535,14 @@ namespace TELRANOR.Web.Controllers
                         asnwerFive.CreateBy = User.Identity.Name;
                         asnwerFive.ActiveBy = User.Identity.Name;
 
-                        Result TypeFive = _answerService.Add(asnwerFive);
-                        if (TypeFive.Status == true)
+                        Result resultFive = _answerService.Add(asnwerFive);
+                        if (resultFive.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeFive.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultFive.Notication;
                         }
                     }
 
@@ -563,14 +563,14 @@ namespace TELRANOR.Web.Controllers
                         answerSix.CreateBy = User.Identity.Name;
                         answerSix.ActiveBy = User.Identity.Name;
 
-                        Result TypeSix = _answerService.Add(answerSix);
-                        if (TypeSix.Status == true)
+                        Result resultSix = _answerService.Add(answerSix);
+                        if (resultSix.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeSix.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultSix.Notication;
                         }
                     }
 
@@ -591,14 +591,14 @@ namespace TELRANOR.Web.Controllers
                         asnwerSeven.CreateBy = User.Identity.Name;
                         asnwerSeven.ActiveBy = User.Identity.Name;
 
-                        Result TypeSeven = _answerService.Add(asnwerSeven);
-                        if (TypeSeven.Status == true)
+                        Result resultSeven = _answerService.Add(asnwerSeven);
+                        if (resultSeven.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeSeven.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultSeven.Notication;
                         }
                     }
 
@@ -619,14 +619,14 @@ namespace TELRANOR.Web.Controllers
                         answerEight.CreateBy = User.Identity.Name;
                         answerEight.ActiveBy = User.Identity.Name;
 
-                        Result TypeEight = _answerService.Add(answerEight);
-                        if (TypeEight.Status == true)
+                        Result resultEight = _answerService.Add(answerEight);
+                        if (resultEight.Status == true)
                         {
                             numberAnswer++;
                         }
                         else
                         {
-                            numberAnswerError += "<br>- Lỗi: " + TypeEight.Notication;
+                            numberAnswerError += "<br>- Lỗi: " + resultEight.Notication;
                         }
                     }
 

@@ -50,8 +50,8 @@ namespace TELRANOR.Web.Controllers
                 var listScholastic = _scholasticService.GetAllByActive(true);
                 if (listScholastic.Count() > 0)
                 {
-                    var listScholasticID = listScholastic.FirstOrDefault().ID;
-                    var listGrade = _gradeService.GetAllByScholastic(listScholasticID);
+                    var scholasticId = listScholastic.FirstOrDefault().ID;
+                    var listGrade = _gradeService.GetAllByScholastic(scholasticId);
                     ViewBag.ScholasticScoreFilterData = listScholastic.ToList();
                     ViewBag.ScholasticScoreFilterDataID = listScholastic.FirstOrDefault().ID;
                     if (listGrade.Count() > 0)
@@ -59,7 +59,7 @@ namespace TELRANOR.Web.Controllers
                         ViewBag.SubClassFilterData = listGrade.ToList();
                         ViewBag.SubClassFilterDataID = listGrade.FirstOrDefault().ID;
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.TryParse(HttpContext.Request.Cookies["Course"]?.Value, out int course) ? course : 0, (int)TypeScore.HK1);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.TryParse(HttpContext.Request.Cookies["Course"]?.Value, out int course) ? course : 0, TypeScore.HK1);
                         if (listScore.Count() > 0)
                         {
                             var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -111,7 +111,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -128,7 +128,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.HK1,
+                                Type = TypeScore.HK1,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -160,7 +160,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK1,
+                                    Type = TypeScore.HK1,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -177,7 +177,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -203,7 +203,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -220,7 +220,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.HK2,
+                                Type = TypeScore.HK2,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -252,7 +252,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK2,
+                                    Type = TypeScore.HK2,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -269,7 +269,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -295,7 +295,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -312,7 +312,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.CN,
+                                Type = TypeScore.CN,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -344,7 +344,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.CN,
+                                    Type = TypeScore.CN,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -361,7 +361,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -394,7 +394,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -411,7 +411,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK1,
+                                    Type = TypeScore.HK1,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -443,7 +443,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.HK1,
+                                        Type = TypeScore.HK1,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -460,7 +460,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -494,7 +494,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -511,7 +511,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK2,
+                                    Type = TypeScore.HK2,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -543,7 +543,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.HK2,
+                                        Type = TypeScore.HK2,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -560,7 +560,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -594,7 +594,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -611,7 +611,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.CN,
+                                    Type = TypeScore.CN,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -643,7 +643,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.CN,
+                                        Type = TypeScore.CN,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -660,7 +660,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -834,17 +834,17 @@ namespace TELRANOR.Web.Controllers
                             listModel.Add(newModel);
                             SessionHelper.ScoreGlobal = listModel;
                         }
-                        if(score.Type == (int)TypeScore.HK1)
+                        if(score.Type == TypeScore.HK1)
                         {
                             if (score.PointDTBMHK != null)
                             {
-                                var scoreHK2 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.HK2);
+                                var scoreHK2 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.HK2);
                                 if(scoreHK2 != null && scoreHK2.PointDTBMHK != null)
                                 {
                                     var totalX = score.PointDTBMHK + (integer * scoreHK2.PointDTBMHK);
                                     decimal totalN = denominator;
                                     var totalM = totalX / totalN;
-                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                     if (scoreCN != null)
                                     {
                                         scoreCN.PointDDGGK = score.PointDTBMHK;
@@ -869,7 +869,7 @@ namespace TELRANOR.Web.Controllers
                                             Code = score.Code,
                                             FullName = score.FullName,
                                             BirthDay = score.BirthDay,
-                                            Type = (int)TypeScore.CN,
+                                            Type = TypeScore.CN,
                                             PointDDGGK = score.PointDTBMHK,
                                             PointDDGCK = scoreHK2.PointDTBMHK,
                                             PointDTBMHK = totalM,
@@ -886,7 +886,7 @@ namespace TELRANOR.Web.Controllers
                             }
                             else
                             {
-                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                 if (scoreCN != null)
                                 {
                                     scoreCN.PointDDGGK = null;
@@ -902,17 +902,17 @@ namespace TELRANOR.Web.Controllers
                                 }
                             }
                         }
-                        else if(score.Type == (int)TypeScore.HK2)
+                        else if(score.Type == TypeScore.HK2)
                         {
                             if(score.PointDTBMHK != null)
                             {
-                                var scoreHK1 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.HK1);
+                                var scoreHK1 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.HK1);
                                 if (scoreHK1 != null && scoreHK1.PointDTBMHK != null)
                                 {
                                     var totalX = scoreHK1.PointDTBMHK + (integer * score.PointDTBMHK);
                                     decimal totalN = denominator;
                                     var totalM = totalX / totalN;
-                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                     if (scoreCN != null)
                                     {
                                         scoreCN.PointDDGGK = scoreHK1.PointDTBMHK;
@@ -937,7 +937,7 @@ namespace TELRANOR.Web.Controllers
                                             Code = score.Code,
                                             FullName = score.FullName,
                                             BirthDay = score.BirthDay,
-                                            Type = (int)TypeScore.CN,
+                                            Type = TypeScore.CN,
                                             PointDDGGK = scoreHK1.PointDTBMHK,
                                             PointDDGCK = score.PointDTBMHK,
                                             PointDTBMHK = totalM,
@@ -954,7 +954,7 @@ namespace TELRANOR.Web.Controllers
                             }
                             else
                             {
-                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                 if (scoreCN != null)
                                 {
                                     scoreCN.PointDDGGK = null;
@@ -1045,8 +1045,8 @@ namespace TELRANOR.Web.Controllers
                     {
                         PdfExportOptions opts = new PdfExportOptions() { ShowPrintDialogOnOpen = true };
                         rpt.ExportToPdf(output, opts);
-                        byte[] array = output.ToArray();
-                        return ExportDocument(array, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
+                        byte[] pdfBytes = output.ToArray();
+                        return ExportDocument(pdfBytes, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
                     }
                 }
                 return Json(new { Result = -1, Message = "Chưa tồn tại dữ liệu điểm thi" }, JsonRequestBehavior.AllowGet);
@@ -1069,8 +1069,8 @@ namespace TELRANOR.Web.Controllers
                     {
                         PdfExportOptions opts = new PdfExportOptions() { ShowPrintDialogOnOpen = true };
                         rptCN.ExportToPdf(output, opts);
-                        byte[] array = output.ToArray();
-                        return ExportDocument(array, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
+                        byte[] pdfBytes = output.ToArray();
+                        return ExportDocument(pdfBytes, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
                     }
                 }
                 return Json(new { Result = -1, Message = "Chưa tồn tại dữ liệu điểm thi" }, JsonRequestBehavior.AllowGet);

@@ -84,7 +84,7 @@ namespace TELRANOR.Web.Controllers
             try
             {
                 List<DataReport> Data = new List<DataReport>();
-                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), 1).ToList();
+                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1).ToList();
                 if (listScore.Count() > 0)
                 {
                     if (listScore.Where(x => x.PointDTBMHK != null).ToList().Count() == listScore.Count())
@@ -147,7 +147,7 @@ namespace TELRANOR.Web.Controllers
             try
             {
                 List<DataReport> Data = new List<DataReport>();
-                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), 2).ToList();
+                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2).ToList();
                 if (listScore.Count() > 0)
                 {
                     if (listScore.Where(x => x.PointDTBMHK != null).ToList().Count() == listScore.Count())
@@ -210,7 +210,7 @@ namespace TELRANOR.Web.Controllers
             try
             {
                 List<DataReport> Data = new List<DataReport>();
-                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), 3).ToList();
+                List<Score> listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN).ToList();
                 if (listScore.Count() > 0)
                 {
                     if (listScore.Where(x => x.PointDTBMHK != null).ToList().Count() == listScore.Count())
