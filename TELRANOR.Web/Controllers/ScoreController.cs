@@ -49,8 +49,8 @@ namespace TELRANOR.Web.Controllers
                 var listScholastic = _scholasticService.GetAllByActive(true);
                 if (listScholastic.Count() > 0)
                 {
-                    var listScholasticID = listScholastic.FirstOrDefault().ID;
-                    var listGrade = _gradeService.GetAllByScholastic(listScholasticID);
+                    var scholasticId = listScholastic.FirstOrDefault().ID;
+                    var listGrade = _gradeService.GetAllByScholastic(scholasticId);
                     ViewBag.ScholasticScoreFilterData = listScholastic.ToList();
                     ViewBag.ScholasticScoreFilterDataID = listScholastic.FirstOrDefault().ID;
                     if (listGrade.Count() > 0)
@@ -58,7 +58,7 @@ namespace TELRANOR.Web.Controllers
                         ViewBag.SubClassFilterData = listGrade.ToList();
                         ViewBag.SubClassFilterDataID = listGrade.FirstOrDefault().ID;
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.TryParse(HttpContext.Request.Cookies["Course"]?.Value, out int course) ? course : 0, (int)TypeScore.HK1);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(listScholastic.FirstOrDefault().ID, listGrade.FirstOrDefault().ID, int.TryParse(HttpContext.Request.Cookies["Course"]?.Value, out int course) ? course : 0, TypeScore.HK1);
                         if (listScore.Count() > 0)
                         {
                             var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -110,7 +110,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -127,7 +127,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.HK1,
+                                Type = TypeScore.HK1,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -159,7 +159,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK1,
+                                    Type = TypeScore.HK1,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -176,7 +176,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -202,7 +202,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -219,7 +219,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.HK2,
+                                Type = TypeScore.HK2,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -251,7 +251,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK2,
+                                    Type = TypeScore.HK2,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -268,7 +268,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -294,7 +294,7 @@ namespace TELRANOR.Web.Controllers
                 if (listStudent.Count() > 0)
                 {
                     var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN).ToList();
+                    var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN).ToList();
 
                     List<int> listIDWaitForInsert = new List<int>();
                     string msgError = "";
@@ -311,7 +311,7 @@ namespace TELRANOR.Web.Controllers
                                 Code = item.Student.Code,
                                 FullName = item.Student.FullName,
                                 BirthDay = item.Student.BirthDay,
-                                Type = (int)TypeScore.CN,
+                                Type = TypeScore.CN,
                                 CreateBy = User.Identity.Name,
                                 ActiveBy = User.Identity.Name
                             };
@@ -343,7 +343,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.CN,
+                                    Type = TypeScore.CN,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -360,7 +360,7 @@ namespace TELRANOR.Web.Controllers
                         }
                     }
 
-                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN);
+                    var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN);
                     if (listScore.Count() > 0)
                     {
                         var listScoreViewModel = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore);
@@ -393,7 +393,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -410,7 +410,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK1,
+                                    Type = TypeScore.HK1,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -442,7 +442,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.HK1,
+                                        Type = TypeScore.HK1,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -459,7 +459,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK1);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK1);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -493,7 +493,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -510,7 +510,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.HK2,
+                                    Type = TypeScore.HK2,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -542,7 +542,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.HK2,
+                                        Type = TypeScore.HK2,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -559,7 +559,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.HK2);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.HK2);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -593,7 +593,7 @@ namespace TELRANOR.Web.Controllers
                     if (listStudent.Count() > 0)
                     {
                         var listStudentID = listStudent.Select(x => x.StudentId).ToList();
-                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN).ToList();
+                        var listHasScore = _scoreService.GetExistByListStudent(listStudentID, scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN).ToList();
 
                         List<int> listIDWaitForInsert = new List<int>();
                         string msgError = "";
@@ -610,7 +610,7 @@ namespace TELRANOR.Web.Controllers
                                     Code = item.Student.Code,
                                     FullName = item.Student.FullName,
                                     BirthDay = item.Student.BirthDay,
-                                    Type = (int)TypeScore.CN,
+                                    Type = TypeScore.CN,
                                     CreateBy = User.Identity.Name,
                                     ActiveBy = User.Identity.Name
                                 };
@@ -642,7 +642,7 @@ namespace TELRANOR.Web.Controllers
                                         Code = item.Student.Code,
                                         FullName = item.Student.FullName,
                                         BirthDay = item.Student.BirthDay,
-                                        Type = (int)TypeScore.CN,
+                                        Type = TypeScore.CN,
                                         CreateBy = User.Identity.Name,
                                         ActiveBy = User.Identity.Name
                                     };
@@ -659,7 +659,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), (int)TypeScore.CN);
+                        var listScore = _scoreService.GetAllByScholasticAndGradeCourseType(scholastic, grade, int.Parse(HttpContext.Request.Cookies["Course"].Value), TypeScore.CN);
                         if (listScore.Count() > 0)
                         {
                             SessionHelper.ScoreGlobal = _mapper.Map<IEnumerable<Score>, IEnumerable<ScoreViewModel>>(listScore).ToList();
@@ -833,17 +833,17 @@ namespace TELRANOR.Web.Controllers
                             listModel.Add(newModel);
                             SessionHelper.ScoreGlobal = listModel;
                         }
-                        if(score.Type == (int)TypeScore.HK1)
+                        if(score.Type == TypeScore.HK1)
                         {
                             if (score.PointDTBMHK != null)
                             {
-                                var scoreHK2 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.HK2);
+                                var scoreHK2 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.HK2);
                                 if(scoreHK2 != null && scoreHK2.PointDTBMHK != null)
                                 {
                                     var totalX = score.PointDTBMHK + (integer * scoreHK2.PointDTBMHK);
                                     decimal totalN = denominator;
                                     var totalM = totalX / totalN;
-                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                     if (scoreCN != null)
                                     {
                                         scoreCN.PointDDGGK = score.PointDTBMHK;
@@ -868,7 +868,7 @@ namespace TELRANOR.Web.Controllers
                                             Code = score.Code,
                                             FullName = score.FullName,
                                             BirthDay = score.BirthDay,
-                                            Type = (int)TypeScore.CN,
+                                            Type = TypeScore.CN,
                                             PointDDGGK = score.PointDTBMHK,
                                             PointDDGCK = scoreHK2.PointDTBMHK,
                                             PointDTBMHK = totalM,
@@ -885,7 +885,7 @@ namespace TELRANOR.Web.Controllers
                             }
                             else
                             {
-                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                 if (scoreCN != null)
                                 {
                                     scoreCN.PointDDGGK = null;
@@ -901,17 +901,17 @@ namespace TELRANOR.Web.Controllers
                                 }
                             }
                         }
-                        else if(score.Type == (int)TypeScore.HK2)
+                        else if(score.Type == TypeScore.HK2)
                         {
                             if(score.PointDTBMHK != null)
                             {
-                                var scoreHK1 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.HK1);
+                                var scoreHK1 = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.HK1);
                                 if (scoreHK1 != null && scoreHK1.PointDTBMHK != null)
                                 {
                                     var totalX = scoreHK1.PointDTBMHK + (integer * score.PointDTBMHK);
                                     decimal totalN = denominator;
                                     var totalM = totalX / totalN;
-                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                    var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                     if (scoreCN != null)
                                     {
                                         scoreCN.PointDDGGK = scoreHK1.PointDTBMHK;
@@ -936,7 +936,7 @@ namespace TELRANOR.Web.Controllers
                                             Code = score.Code,
                                             FullName = score.FullName,
                                             BirthDay = score.BirthDay,
-                                            Type = (int)TypeScore.CN,
+                                            Type = TypeScore.CN,
                                             PointDDGGK = scoreHK1.PointDTBMHK,
                                             PointDDGCK = score.PointDTBMHK,
                                             PointDTBMHK = totalM,
@@ -953,7 +953,7 @@ namespace TELRANOR.Web.Controllers
                             }
                             else
                             {
-                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, (int)TypeScore.CN);
+                                var scoreCN = _scoreService.GetByScholasticAndGradeCourseStudentType(score.ScholasticId, score.GradeId, score.CourseId, score.StudentId, TypeScore.CN);
                                 if (scoreCN != null)
                                 {
                                     scoreCN.PointDDGGK = null;
@@ -1044,8 +1044,8 @@ namespace TELRANOR.Web.Controllers
                     {
                         PdfExportOptions opts = new PdfExportOptions() { ShowPrintDialogOnOpen = true };
                         rpt.ExportToPdf(output, opts);
-                        byte[] array = output.ToArray();
-                        return ExportDocument(array, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
+                        byte[] pdfBytes = output.ToArray();
+                        return ExportDocument(pdfBytes, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
                     }
                 }
                 return Json(new { Result = -1, Message = "Chưa tồn tại dữ liệu điểm thi" }, JsonRequestBehavior.AllowGet);
@@ -1068,8 +1068,8 @@ namespace TELRANOR.Web.Controllers
                     {
                         PdfExportOptions opts = new PdfExportOptions() { ShowPrintDialogOnOpen = true };
                         rptCN.ExportToPdf(output, opts);
-                        byte[] array = output.ToArray();
-                        return ExportDocument(array, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
+                        byte[] pdfBytes = output.ToArray();
+                        return ExportDocument(pdfBytes, "pdf", DateTime.Now.ToString("yyyyMMddHHmmss") + ".pdf", true);
                     }
                 }
                 return Json(new { Result = -1, Message = "Chưa tồn tại dữ liệu điểm thi" }, JsonRequestBehavior.AllowGet);
