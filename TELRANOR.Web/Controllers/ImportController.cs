@@ -62,7 +62,7 @@ namespace TELRANOR.Web.Controllers
                 string topic = "";
                 string referenceBooks = "Sách tham khảo";
                 Topic topicSelect = new Topic();
-                List<string> folderPathErrors = new List<string>();
+                List<string> extractedFilePaths = new List<string>();
                 bool status = false;
                 if (Request.Files.Count > 0)
                 {
@@ -82,7 +82,7 @@ namespace TELRANOR.Web.Controllers
                             Directory.CreateDirectory(storedFolder);
                             string fileZipSelect = Path.Combine(storedFolder, Path.GetFileName(fileSelect.FileName));
                             fileSelect.SaveAs(fileZipSelect);
-                            List<FileData> fileDatas = FunctionHelper.ReadArchiveFile(fileZipSelect, storedFolder, out folderPathErrors);
+                            List<FileData> fileDatas = FunctionHelper.ReadArchiveFile(fileZipSelect, storedFolder, out extractedFilePaths);
                             if (fileDatas.Count > 0)
                             {
                                 string resultMessage = "";
@@ -125,17 +125,17 @@ namespace TELRANOR.Web.Controllers
                                     if (!string.IsNullOrEmpty(item.FileName))
                                     {
                                         resultMessage += "&nbsp;&nbsp;&nbsp;";
-                                        if (folderPathErrors.Count > 0)
+                                        if (extractedFilePaths.Count > 0)
                                         {
                                             HttpPostedFileBase fileImport = null;
-                                            List<HttpPostedFileBase> postedFiles = FunctionHelper.ConvertToHttpPostedFiles(folderPathErrors);
+                                            List<HttpPostedFileBase> postedFiles = FunctionHelper.ConvertToHttpPostedFiles(extractedFilePaths);
 
                                             for (int j1 = 0; j1 < postedFiles.Count; j1++)
                                             {
                                                 if (postedFiles[j1].FileName == item.FileName)
                                                 {
                                                     fileImport = postedFiles[j1];
-                                                    folderPathErrors.RemoveAt(j1);
+                                                    extractedFilePaths.RemoveAt(j1);
                                                     break;
                                                 }
                                             }
@@ -284,17 +284,17 @@ namespace TELRANOR.Web.Controllers
         
         public Result CreateTopic(string fileName, int courseID, bool active)
         {
-            TopicViewModel objBook = new TopicViewModel();
+            TopicViewModel topicViewModel = new TopicViewModel
             {
-                objBook.Name = fileName;
-                objBook.CourseId = courseID;
+                Name = fileName,
+                CourseId = courseID
             };
-            Topic objEnBook = new Topic();
-            objEnBook.UpdateTopic(objBook);
-            objEnBook.CreateDate = DateTime.Now;
-            objEnBook.CreateBy = User.Identity.Name;
-            objEnBook.Active = active;
-            return _topicService.Add(objEnBook);
+            Topic topic = new Topic();
+            topic.UpdateTopic(topicViewModel);
+            topic.CreateDate = DateTime.Now;
+            topic.CreateBy = User.Identity.Name;
+            topic.Active = active;
+            return _topicService.Add(topic);
         }
 
         public bool UploadFilesByImport(string course, int topic, int book, HttpPostedFileBase file)
@@ -313,7 +313,7 @@ namespace TELRANOR.Web.Controllers
                 string filelName = file.FileName;
 
                 double fileSize = file.ContentLength;
-                int typeId = 7;
+                int typeId = (int)TypeLibraryId.Document;
                 string extension = Path.GetExtension(file.FileName);
                 string nameNotExtension = filelName.Substring(0, filelName.Length - extension.Length);
                 Random ran = new Random();
@@ -373,19 +373,19 @@ namespace TELRANOR.Web.Controllers
                 {
                     if (Array.IndexOf(FileExtensionsImage, Path.GetExtension(file.FileName).ToLower()) != -1)
                     {
-                        typeId = 2;
+                        typeId = (int)TypeLibraryId.Image;
                     }
                     else if (Array.IndexOf(FileExtensionsVideo, Path.GetExtension(file.FileName).ToLower()) != -1)
                     {
-                        typeId = 1;
+                        typeId = (int)TypeLibraryId.Video;
                     }
                     else if (Array.IndexOf(FileExtensionsAudio, Path.GetExtension(file.FileName).ToLower()) != -1)
                     {
-                        typeId = 3;
+                        typeId = (int)TypeLibraryId.Audio;
                     }
                     else if (Array.IndexOf(FileExtensionsPDF, Path.GetExtension(file.FileName).ToLower()) != -1)
                     {
-                        typeId = 4;
+                        typeId = (int)TypeLibraryId.Pdf;
                     }
                     // uploading in filesystem 
                     string paths = Server.MapPath("~/Content/Upload/Library/");
@@ -402,7 +402,7 @@ namespace TELRANOR.Web.Controllers
                     string fileThumbnailLoad = Path.Combine(Server.MapPath("~/Content/Thumbnail/"), avatarName);
                     // Convert to binary 
                     byte[] fileData = ReadFully(file.InputStream);
-                    if (typeId == 2)
+                    if (typeId == (int)TypeLibraryId.Image)
                     {
                         byte[] resizedImage = FunctionHelper.ScaleImage(fileData, 548, 823);
                         System.IO.File.WriteAllBytes(fileThumbnailLoad, resizedImage);
@@ -437,7 +437,6 @@ namespace TELRANOR.Web.Controllers
             }
             catch (System.Exception ex)
             {
-                string error = ex.Message;
                 return status;
             }
         }

@@ -66,7 +66,6 @@ namespace TELRANOR.Web.Controllers
                 SessionHelper.Information.Courses = listCourseViewModel.ToList();
                 if ((SessionHelper.Information.Courses != null) && (SessionHelper.Information.Courses.Count() > 0))
                 {
-                    var listCourseId = SessionHelper.Information.Courses.Select(x => x.ID).ToList();
                     var data = _courseService.GetAllByActive(true).ToList();
                     if (data.Count() > 0)
                     {
@@ -78,18 +77,18 @@ namespace TELRANOR.Web.Controllers
                 if (System.Web.HttpContext.Current.Request.Cookies["Course"] != null)
                 {
                     //lấy danh sách chủ đề
-                    var data1 = _topicService.GetByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value));
+                    var topics = _topicService.GetByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value));
                     var dataTypeLibrary = _typeLibraryService.GetAllTypeLibrary().ToList();
-                    var dataTopic = data1.OrderBy(s => s.CreateDate).ToList();
-                    var data2 = _fileLibraryService.GetAllByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value)).ToList();
-                    if (data2.Count() > 0)
+                    var dataTopic = topics.OrderBy(s => s.CreateDate).ToList();
+                    var fileLibraries = _fileLibraryService.GetAllByCourse(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value)).ToList();
+                    if (fileLibraries.Count() > 0)
                     {
-                        ViewBag.DataLibrary = data2.OrderByDescending(x => x.CreateDate).ToList();
+                        ViewBag.DataLibrary = fileLibraries.OrderByDescending(x => x.CreateDate).ToList();
                     }
-                    Topic all1 = new Topic { ID = 0, Name = "Tất cả" };
-                    TypeLibrary all2 = new TypeLibrary { ID = 0, Name = "Tất cả" };
-                    dataTypeLibrary.Insert(0, all2);
-                    dataTopic.Insert(0, all1);
+                    Topic allTopic = new Topic { ID = 0, Name = "Tất cả" };
+                    TypeLibrary allTypeLibrary = new TypeLibrary { ID = 0, Name = "Tất cả" };
+                    dataTypeLibrary.Insert(0, allTypeLibrary);
+                    dataTopic.Insert(0, allTopic);
                     ViewBag.TopicFilterData = dataTopic;
                     ViewBag.TypeLibraryFilterData = dataTypeLibrary;
                 }
@@ -112,14 +111,14 @@ namespace TELRANOR.Web.Controllers
                 libCookie.Expires = DateTime.Now.AddHours(8);
                 Response.Cookies.Add(libCookie);
 
-                var data1 = _topicService.GetByCourse(course).ToList();
-                Topic all1 = new Topic { ID = 0, Name = "Tất cả" };
-                TypeLibrary all2 = new TypeLibrary();
-                all2.ID = 0;
-                all2.Name = "Tất cả";
-                data1.Insert(0, all1);
+                var topics = _topicService.GetByCourse(course).ToList();
+                Topic allTopic = new Topic { ID = 0, Name = "Tất cả" };
+                TypeLibrary allTypeLibrary = new TypeLibrary();
+                allTypeLibrary.ID = 0;
+                allTypeLibrary.Name = "Tất cả";
+                topics.Insert(0, allTopic);
                 //dữ liệu vào viewbag
-                ViewBag.TopicFilterData = data1.ToList();
+                ViewBag.TopicFilterData = topics.ToList();
                 return PartialView("ComboboxTopicPartital");
             }
             catch (Exception ex)
@@ -152,18 +151,18 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var data2 = new List<FileLibrary>();
+                var fileLibraries = new List<FileLibrary>();
                 if (search != null && search.Length > 0)
                 {
-                    data2 = _fileLibraryService.GetAllByCourseTopicTypeLibraryAndSearch(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value), topic, type, search).ToList();
+                    fileLibraries = _fileLibraryService.GetAllByCourseTopicTypeLibraryAndSearch(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value), topic, type, search).ToList();
                 }
                 else
                 {
-                    data2 = _fileLibraryService.GetAllByCourseTopicTypeLibrary(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value), topic, type).ToList();
+                    fileLibraries = _fileLibraryService.GetAllByCourseTopicTypeLibrary(int.Parse(System.Web.HttpContext.Current.Request.Cookies["Course"].Value), topic, type).ToList();
                 }
-                if (data2.Count() > 0)
+                if (fileLibraries.Count() > 0)
                 {
-                    ViewBag.DataLibrary = data2.OrderByDescending(x => x.CreateDate).ToList();
+                    ViewBag.DataLibrary = fileLibraries.OrderByDescending(x => x.CreateDate).ToList();
                 }
                 return PartialView("ContentLibraryPartital");
             }
@@ -181,7 +180,7 @@ namespace TELRANOR.Web.Controllers
             {
                 name = System.IO.Path.GetFileName(name);
                 string pathOld = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/"), name);
-                if (category == (int)TypeLibraryId.Image)
+                if (category == (int)FunctionHelper.Category.TeacherPowerpoint)
                 {
                     pathOld = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/"), name);
                 }
@@ -253,7 +252,7 @@ namespace TELRANOR.Web.Controllers
                 {
                     nameRoot = System.IO.Path.GetFileName(nameRoot);
                     string pathOldUpdate = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[categoryRoot] + "/"), nameRoot);
-                    if (categoryRoot == (int)TypeLibraryId.Image)
+                    if (categoryRoot == (int)FunctionHelper.Category.TeacherPowerpoint)
                     {
                         pathOldUpdate = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[categoryRoot] + "/"), nameRoot);
                     }
@@ -510,8 +509,8 @@ namespace TELRANOR.Web.Controllers
 
                             if (typeLibraryId == (int)TypeLibraryId.Image)
                             {
-                                byte[] b = FunctionHelper.ScaleImage(ReadFully(file.InputStream), 548, 823);
-                                System.IO.File.WriteAllBytes(pathThumbnail, b);
+                                byte[] thumbnail = FunctionHelper.ScaleImage(ReadFully(file.InputStream), 548, 823);
+                                System.IO.File.WriteAllBytes(pathThumbnail, thumbnail);
                             }
                             else
                             {
@@ -626,8 +625,8 @@ namespace TELRANOR.Web.Controllers
                 if (url != null && url.Length > 2)
                 {
                     var urlSave = "/Content/Upload/Library/" + url;
-                    string serverPath1 = Server.MapPath("~/Content/Upload/Library/" + url);
-                    if (System.IO.File.Exists(serverPath1))
+                    string serverPath = Server.MapPath("~/Content/Upload/Library/" + url);
+                    if (System.IO.File.Exists(serverPath))
                     {
                         ViewBag.DocumentUrl = urlSave;
                         return PartialView("ContentRichTextPartital");

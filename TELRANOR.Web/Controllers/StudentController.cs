@@ -69,10 +69,10 @@ namespace TELRANOR.Web.Controllers
             {
                 int id = scholastics.LastOrDefault().ID;
                 ViewBag.ScholasticFilterID = id;
-                IEnumerable<Grade> gradeClick = _gradeService.GetAllByScholastic(id);
-                IEnumerable<Grade> grades1 = _gradeService.GetAllByScholastic(id);
-                ViewBag.SubClassFilterData = grades1.OrderBy(x => x.Number).ToList();
-                ViewBag.DataGrade = gradeClick.ToList();
+                IEnumerable<Grade> scholasticGrades = _gradeService.GetAllByScholastic(id);
+                IEnumerable<Grade> sortedGrades = _gradeService.GetAllByScholastic(id);
+                ViewBag.SubClassFilterData = sortedGrades.OrderBy(x => x.Number).ToList();
+                ViewBag.DataGrade = scholasticGrades.ToList();
             }
 
             if (grades.Count() > 0)
@@ -178,7 +178,7 @@ namespace TELRANOR.Web.Controllers
                         mesasge = $"Đã tồn tại thông tin học sinh"
                     }, JsonRequestBehavior.DenyGet);
                 }
-                Student academic = new Student
+                Student student = new Student
                 {
                     Code = studentCode,
                     FullName = fullName.ToUpper().Trim(),
@@ -191,7 +191,7 @@ namespace TELRANOR.Web.Controllers
                     Street = street,
                     CreateBy = User.Identity.Name
                 };
-                Result result = _studentService.Add(academic);
+                Result result = _studentService.Add(student);
 
                 if (result.Status)
                 {
@@ -242,8 +242,8 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                Student academic = _studentService.GetById(id);
-                if (academic != null)
+                Student student = _studentService.GetById(id);
+                if (student != null)
                 {
                     DateTime d = DateTime.ParseExact(birthDay, "dd/MM/yyyy", CultureInfo.InvariantCulture);
 
@@ -251,7 +251,7 @@ namespace TELRANOR.Web.Controllers
                     Student studentByFullNameAndBirthday = _studentService.GetByFullNameAndBirthday(fullName, d);
                     if (studentByCode != null)
                     {
-                        if (studentByCode.ID != academic.ID)
+                        if (studentByCode.ID != student.ID)
                         {
                             return Json(new
                             {
@@ -262,7 +262,7 @@ namespace TELRANOR.Web.Controllers
                     }
                     if (studentByFullNameAndBirthday != null)
                     {
-                        if (studentByFullNameAndBirthday.ID != academic.ID)
+                        if (studentByFullNameAndBirthday.ID != student.ID)
                         {
                             return Json(new
                             {
@@ -271,21 +271,21 @@ namespace TELRANOR.Web.Controllers
                             }, JsonRequestBehavior.DenyGet);
                         }
                     }
-                    academic.Code = studentCode;
-                    academic.FullName = fullName.ToUpper().Trim();
-                    academic.Male = male == 1 ? true : false;
-                    academic.BirthDay = d;
-                    academic.PhoneNumber = phoneNumber;
-                    academic.ProvinceId = province;
-                    academic.DistrictId = district;
-                    academic.WardId = ward;
-                    academic.Street = street;
-                    academic.UpdateBy = User.Identity.Name;
+                    student.Code = studentCode;
+                    student.FullName = fullName.ToUpper().Trim();
+                    student.Male = male == 1 ? true : false;
+                    student.BirthDay = d;
+                    student.PhoneNumber = phoneNumber;
+                    student.ProvinceId = province;
+                    student.DistrictId = district;
+                    student.WardId = ward;
+                    student.Street = street;
+                    student.UpdateBy = User.Identity.Name;
 
-                    Result result = _studentService.Update(academic);
+                    Result result = _studentService.Update(student);
                     if (result.Status)
                     {
-                        Result resultScore = _scoreService.UpdateInformationStudent(academic.ID, academic.Code, academic.FullName, academic.BirthDay, User.Identity.Name);
+                        Result resultScore = _scoreService.UpdateInformationStudent(student.ID, student.Code, student.FullName, student.BirthDay, User.Identity.Name);
                         if (resultScore.Status)
                         {
                             return Json(new
@@ -443,21 +443,21 @@ namespace TELRANOR.Web.Controllers
                         }, JsonRequestBehavior.DenyGet);
                     }
 
-                    string path2 = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                    string saveRoot = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
                     if (Directory.Exists(FunctionHelper.folderSave))
                     {
-                        path2 = FunctionHelper.folderSave;
+                        saveRoot = FunctionHelper.folderSave;
                     }
                     //create folder if not exist
-                    string path1 = path2 + "\\GDVIETNAM";
-                    if (!Directory.Exists(path1))
+                    string folder = saveRoot + "\\GDVIETNAM";
+                    if (!Directory.Exists(folder))
                     {
-                        Directory.CreateDirectory(path1);
+                        Directory.CreateDirectory(folder);
                     }
                     var exportFileName = fileNameDown + Guid.NewGuid().ToString() + ".xlsx";
-                    string fname = Path.Combine(path1, exportFileName);
+                    string fname = Path.Combine(folder, exportFileName);
                     using (FileStream sourceStream = System.IO.File.OpenRead(path))
-                    using (FileStream destinationStream = System.IO.File.Create(Path.Combine(path1, exportFileName)))
+                    using (FileStream destinationStream = System.IO.File.Create(Path.Combine(folder, exportFileName)))
                         await sourceStream.CopyToAsync(destinationStream);
 
                     System.Diagnostics.Process.Start(fname);
@@ -493,8 +493,8 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                GradeGroup gradeGroupDID = _gradeGroupService.GetById(gradeGroup);
-                if (gradeGroupDID == null)
+                GradeGroup gradeGroupData = _gradeGroupService.GetById(gradeGroup);
+                if (gradeGroupData == null)
                 {
                     return Json(new
                     {
@@ -503,7 +503,7 @@ namespace TELRANOR.Web.Controllers
                     }, JsonRequestBehavior.DenyGet);
                 }
 
-                string name = "Lớp " + gradeGroupDID.Number + prefix;
+                string name = "Lớp " + gradeGroupData.Number + prefix;
                 Grade gradeS = _gradeService.GetByNameAndScholasticGradeGroup(name, scholastic, gradeGroup);
 
                 if (gradeS != null)
@@ -520,7 +520,7 @@ namespace TELRANOR.Web.Controllers
                     Name = name,
                     ScholasticId = scholastic,
                     GradeGroupId = gradeGroup,
-                    Number = gradeGroupDID.Number,
+                    Number = gradeGroupData.Number,
                     Prefix = prefix,
                     Description = note,
                     CreateBy = User.Identity.Name,
@@ -557,10 +557,10 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                List<Grade> gradeClick = _gradeService.GetAllByActive(true).ToList();
-                if (gradeClick.Count() > 0)
+                List<Grade> grades = _gradeService.GetAllByActive(true).ToList();
+                if (grades.Count() > 0)
                 {
-                    ViewBag.GradeImport = gradeClick;
+                    ViewBag.GradeImport = grades;
                 }
 
                 return PartialView("ComboboxGradeImportPartital");
@@ -600,17 +600,17 @@ namespace TELRANOR.Web.Controllers
                     string uploadFileName = Path.GetFileName(file.FileName);
                     var path = Path.Combine(Server.MapPath("~/Content/Upload/Import/Student/"), uploadFileName);
                     file.SaveAs(path);
-                    int query;
+                    int importedCount;
                     string errorStudentImportData;
                     try
                     {
-                        query = await Task.FromResult(ReadQuestionFromExcel(path, int.Parse(idGrade), out errorStudentImportData));
+                        importedCount = await Task.FromResult(ReadStudentsFromExcel(path, int.Parse(idGrade), out errorStudentImportData));
                     }
                     finally
                     {
                         System.IO.File.Delete(Server.MapPath("~/Content/Upload/Import/Student/" + uploadFileName));
                     }
-                    if (query == 0)
+                    if (importedCount == 0)
                     {
                         return Json(new
                         {
@@ -620,7 +620,7 @@ namespace TELRANOR.Web.Controllers
                     }
                     else
                     {
-                        string message = $"Import {query} học sinh thành công";
+                        string message = $"Import {importedCount} học sinh thành công";
                         if (errorStudentImportData.Length > 0)
                         {
                             message = $"{message}. Xảy ra các lỗi sau:  <br>{errorStudentImportData}";
@@ -650,7 +650,7 @@ namespace TELRANOR.Web.Controllers
         }
 
         [Authorize]
-        private int ReadQuestionFromExcel(string fullPath, int grade, out string errorStudentImportData)
+        private int ReadStudentsFromExcel(string fullPath, int grade, out string errorStudentImportData)
         {
             using (var excelPackage = new ExcelPackage(new FileInfo(fullPath)))
             {
@@ -738,22 +738,22 @@ namespace TELRANOR.Web.Controllers
                         continue;
                     }
                    
-                    Province provinceDID = _provinceService.GetByContainName(worksheet.Cells[i, 10].Text.Trim());
-                    if(provinceDID == null)
+                    Province province = _provinceService.GetByContainName(worksheet.Cells[i, 10].Text.Trim());
+                    if(province == null)
                     {
                         error += $"Chưa tồn tại tỉnh, thành phố: {worksheet.Cells[i, 10].Text.Trim()}, dòng {i.ToString()}<br>";
                         continue;
                     }
 
-                    District districtDID = _districtService.GetByContainName(worksheet.Cells[i, 9].Text.Trim(), provinceDID.ID);
-                    if (districtDID == null)
+                    District district = _districtService.GetByContainName(worksheet.Cells[i, 9].Text.Trim(), province.ID);
+                    if (district == null)
                     {
                         error += $"Chưa tồn tại quận, huyện: {worksheet.Cells[i, 9].Text.Trim()}, dòng {i.ToString()}<br>";
                         continue;
                     }
 
-                    Ward wardDID = _wardService.GetByContainName(worksheet.Cells[i, 8].Text.Trim(), districtDID.ID);
-                    if (wardDID == null)
+                    Ward ward = _wardService.GetByContainName(worksheet.Cells[i, 8].Text.Trim(), district.ID);
+                    if (ward == null)
                     {
                         error += $"Chưa tồn tại phường, xã: {worksheet.Cells[i, 8].Text.Trim()}, dòng {i.ToString()}<br>";
                         continue;
@@ -769,21 +769,21 @@ namespace TELRANOR.Web.Controllers
                     }
 
                     //add 
-                    Student academic = new Student
+                    Student newStudent = new Student
                     {
                         Code = worksheet.Cells[i, 2].Text.Trim(),
                         FullName = worksheet.Cells[i, 3].Text.Trim().ToUpper(),
                         Male = worksheet.Cells[i, 4].Text.Trim().ToLower() == "nam" ? true : false,
                         BirthDay = d,
                         PhoneNumber = worksheet.Cells[i, 6].Text.Trim(),
-                        ProvinceId = provinceDID.ID,
-                        DistrictId = districtDID.ID,
-                        WardId = wardDID.ID,
+                        ProvinceId = province.ID,
+                        DistrictId = district.ID,
+                        WardId = ward.ID,
                         Street = worksheet.Cells[i, 7].Text.Trim(),
                         CreateBy = User.Identity.Name,
                         ActiveBy = User.Identity.Name
                     };
-                    Result result = _studentService.Add(academic);
+                    Result result = _studentService.Add(newStudent);
 
                     if (result.Status)
                     {
@@ -801,7 +801,7 @@ namespace TELRANOR.Web.Controllers
 
                             if (!_studentGradeService.Add(studentGrade).Status)
                             {
-                                error += $"Thêm học sinh: {academic.FullName} không thành công, dòng {i.ToString()}<br>";
+                                error += $"Thêm học sinh: {newStudent.FullName} không thành công, dòng {i.ToString()}<br>";
                             }
                         }
 
@@ -809,7 +809,7 @@ namespace TELRANOR.Web.Controllers
                     }
                     else
                     {
-                        error += $"Thêm học sinh không thành công: {academic.Code} - {academic.FullName}, dòng {i.ToString()}<br>";
+                        error += $"Thêm học sinh không thành công: {newStudent.Code} - {newStudent.FullName}, dòng {i.ToString()}<br>";
                         continue;
                     }
 
@@ -1005,12 +1005,12 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
                         int gradeID = 0;
-                        Grade gradeGrad = _gradeService.GetByScholasticAndGradeGroupNumber(scholasticID, gradeGroupID, gradeData.Number + 1, gradeData.Prefix);
-                        if (gradeGrad != null)
+                        Grade nextGrade = _gradeService.GetByScholasticAndGradeGroupNumber(scholasticID, gradeGroupID, gradeData.Number + 1, gradeData.Prefix);
+                        if (nextGrade != null)
                         {
-                            gradeID = gradeGrad.ID;
+                            gradeID = nextGrade.ID;
                         }
-                        if (gradeGrad == null)
+                        if (nextGrade == null)
                         {
                             Grade gradeAdd = new Grade()
                             {
@@ -1093,8 +1093,8 @@ namespace TELRANOR.Web.Controllers
                                 return Json(new
                                 {
                                     code = -1,
-                                    mesasge = "Đã tồn tại " + gradeGrad.Name[0].ToString().ToLower() 
-                                    + gradeGrad.Name.Substring(1) + " của " + scholasticByDate.Name[0].ToString().ToLower() 
+                                    mesasge = "Đã tồn tại " + nextGrade.Name[0].ToString().ToLower() 
+                                    + nextGrade.Name.Substring(1) + " của " + scholasticByDate.Name[0].ToString().ToLower() 
                                     + scholasticByDate.Name.Substring(1) + " này rồi!"
                                 }, JsonRequestBehavior.DenyGet);
                             }

@@ -184,11 +184,10 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var gradeOthers = _studentGradeService.GetAllByListStudentAndScholastic(students, scholastic);
-                var ls = gradeOthers.ToList();
-                if (gradeOthers.Count() > 0)
+                var assignedStudents = _studentGradeService.GetAllByListStudentAndScholastic(students, scholastic);
+                if (assignedStudents.Count() > 0)
                 {
-                    var studentSubClass = gradeOthers.Select(x => x.FullName).ToList();
+                    var studentSubClass = assignedStudents.Select(x => x.FullName).ToList();
                     return Json(
                         new
                         {
@@ -312,12 +311,12 @@ namespace TELRANOR.Web.Controllers
                         var dateTo = new DateTime(scholasticCheck.FromTime.Year + 2,
                             scholasticCheck.FromTime.Month,
                             scholasticCheck.FromTime.Day);
-                        var dateFromAndTo = 0;
+                        var scholasticId = 0;
                         //Tạo năm học mới
                         var scholasticData = _scholasticService.GetByTime(dateFrom, dateTo);
                         if (scholasticData != null)
                         {
-                            dateFromAndTo = scholasticData.ID;
+                            scholasticId = scholasticData.ID;
                         }
                         else
                         {
@@ -333,7 +332,7 @@ namespace TELRANOR.Web.Controllers
                             var add = _scholasticService.Add(entity);
                             if (add.Status)
                             {
-                                dateFromAndTo = add.ID;
+                                scholasticId = add.ID;
                             }
                             else
                             {
@@ -384,7 +383,7 @@ namespace TELRANOR.Web.Controllers
 
                         // check lớp mới tồn tại
                         var gradeID = 0;
-                        var gradeData = _gradeService.GetByScholasticAndGradeGroupNumber(dateFromAndTo, gradeGroupID,
+                        var gradeData = _gradeService.GetByScholasticAndGradeGroupNumber(scholasticId, gradeGroupID,
                             gradeCheck.Number + 1,
                             gradeCheck.Prefix);
                         if (gradeData != null)
@@ -398,7 +397,7 @@ namespace TELRANOR.Web.Controllers
                                 Name = "Lớp " + gradeNumber + gradeCheck.Prefix,
                                 Prefix = gradeCheck.Prefix,
                                 Number = gradeNumber,
-                                ScholasticId = dateFromAndTo,
+                                ScholasticId = scholasticId,
                                 GradeGroupId = gradeGroupID
                             };
                             gradeEntity.CreateBy = User.Identity.Name;
@@ -420,7 +419,7 @@ namespace TELRANOR.Web.Controllers
                             }
                         }
 
-                        if (gradeID != 0 && dateFromAndTo != 0)
+                        if (gradeID != 0 && scholasticId != 0)
                         {
                             // Lấy danh sách khối lớp hiện tại
                             var studentGradeOld = _studentGradeService.GetStudentByGrade(grade, true).ToList();
@@ -516,8 +515,8 @@ namespace TELRANOR.Web.Controllers
             {
                 string sname = "TemplateSubClass.xlsx";
                 string fname = "TemplateSubClass";
-                var ProductExportFile = Path.Combine(Server.MapPath("~/Content/Template/"), sname);
-                if (System.IO.File.Exists(ProductExportFile))
+                var templatePath = Path.Combine(Server.MapPath("~/Content/Template/"), sname);
+                if (System.IO.File.Exists(templatePath))
                 {
                     if (!CheckInternetConnection())
                     {
@@ -542,7 +541,7 @@ namespace TELRANOR.Web.Controllers
 
                     var nameFile = fname + Guid.NewGuid() + ".xlsx";
                     fname = Path.Combine(gdProject, nameFile);
-                    using (var sourceStream = System.IO.File.OpenRead(ProductExportFile))
+                    using (var sourceStream = System.IO.File.OpenRead(templatePath))
                     {
                         using (var destinationStream =
                             System.IO.File.Create(Path.Combine(gdProject, nameFile)))
@@ -594,12 +593,12 @@ namespace TELRANOR.Web.Controllers
                     fileUpload.SaveAs(path);
 
                     int res;
-                    string studentQuestionImport;
+                    string importErrors;
                     try
                     {
                         // Read excel and get data
-                        res = ReadQuestionFromExcel(path, int.Parse(scholastic), int.Parse(grade),
-                            out studentQuestionImport);
+                        res = ReadStudentsFromExcel(path, int.Parse(scholastic), int.Parse(grade),
+                            out importErrors);
                     }
                     finally
                     {
@@ -612,16 +611,16 @@ namespace TELRANOR.Web.Controllers
                         return Json(
                             new
                             {
-                                Status = -1, Notication = studentQuestionImport
+                                Status = -1, Notication = importErrors
                             },
                             JsonRequestBehavior.AllowGet);
                     }
                     else
                     {
                         var Notication = "Import " + res + " học sinh thành công";
-                        if (studentQuestionImport.Length > 0)
+                        if (importErrors.Length > 0)
                         {
-                            Notication = Notication + ". Xảy ra các lỗi sau:  <br>" + studentQuestionImport;
+                            Notication = Notication + ". Xảy ra các lỗi sau:  <br>" + importErrors;
                         }
 
                         return Json(
@@ -648,7 +647,7 @@ namespace TELRANOR.Web.Controllers
 
 
         [Authorize]
-        private int ReadQuestionFromExcel(string fullPath, int scholastic, int grade, out string errorStudentImportData)
+        private int ReadStudentsFromExcel(string fullPath, int scholastic, int grade, out string errorStudentImportData)
         {
             using (ExcelPackage package = new ExcelPackage(new FileInfo(fullPath)))
             {

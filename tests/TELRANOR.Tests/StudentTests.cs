@@ -175,7 +175,7 @@ namespace TELRANOR.Tests
                 package.SaveAs(new FileInfo(path));
             }
 
-            var read = typeof(StudentController).GetMethod("ReadQuestionFromExcel", BindingFlags.NonPublic | BindingFlags.Instance);
+            var read = typeof(StudentController).GetMethod("ReadStudentsFromExcel", BindingFlags.NonPublic | BindingFlags.Instance);
             var args = new object[] { path, 1, null };
             var added = (int)read.Invoke(Students(), args);
 
@@ -244,7 +244,7 @@ namespace TELRANOR.Tests
                 package.SaveAs(new FileInfo(path));
             }
 
-            var read = typeof(SubClassController).GetMethod("ReadQuestionFromExcel", BindingFlags.NonPublic | BindingFlags.Instance);
+            var read = typeof(SubClassController).GetMethod("ReadStudentsFromExcel", BindingFlags.NonPublic | BindingFlags.Instance);
             var args = new object[] { path, 1, 2, null };
 
             Assert.Equal(1, (int)read.Invoke(SubClass(), args));

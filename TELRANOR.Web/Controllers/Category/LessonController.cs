@@ -78,26 +78,26 @@ namespace TELRANOR.Web.Controllers.Category
                     {
                         if (SessionHelper.MenuGlobal == null || SessionHelper.MenuGroupGlobal == null)
                         {
-                            var lsGroupMU = _applicationGroupService.GetListGroupByUserId(user.Id);
+                            var groups = _applicationGroupService.GetListGroupByUserId(user.Id);
                             List<int> listIdGroup = new List<int>();
-                            if (lsGroupMU.Count() > 0)
+                            if (groups.Count() > 0)
                             {
-                                listIdGroup = lsGroupMU.Select(x => x.ID).ToList();
+                                listIdGroup = groups.Select(x => x.ID).ToList();
                             }
 
                             // Menu
-                            var lsMenuVM = _menuService.GetListMenuByListGroupId(listIdGroup);
-                            var li = _mapper.Map<IEnumerable<Menu>, IEnumerable<MenuViewModel>>(lsMenuVM);
+                            var menus = _menuService.GetListMenuByListGroupId(listIdGroup);
+                            var menuViews = _mapper.Map<IEnumerable<Menu>, IEnumerable<MenuViewModel>>(menus);
 
 
-                            List<MenuGroup> lstMU = new List<MenuGroup>();
-                            if (li.Count() > 0)
+                            List<MenuGroup> menuGroups = new List<MenuGroup>();
+                            if (menuViews.Count() > 0)
                             {
-                                lstMU = lsMenuVM.Select(x => x.MenuGroup).Distinct().ToList();
+                                menuGroups = menus.Select(x => x.MenuGroup).Distinct().ToList();
                             }
-                            var lg = _mapper.Map<List<MenuGroup>, List<MenuGroupViewModel>>(lstMU);
-                            SessionHelper.MenuGlobal = li.ToList();
-                            SessionHelper.MenuGroupGlobal = lg;
+                            var menuGroupViews = _mapper.Map<List<MenuGroup>, List<MenuGroupViewModel>>(menuGroups);
+                            SessionHelper.MenuGlobal = menuViews.ToList();
+                            SessionHelper.MenuGroupGlobal = menuGroupViews;
                         }
 
                         if (SessionHelper.Information == null)
@@ -250,7 +250,7 @@ namespace TELRANOR.Web.Controllers.Category
             {
                 name = Path.GetFileName(name);
                 string existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/"), name);
-                if (category == 2)
+                if (category == (int)FunctionHelper.Category.TeacherPowerpoint)
                 {
                     existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[category] + "/"), name);
                 }
@@ -266,10 +266,10 @@ namespace TELRANOR.Web.Controllers.Category
                     {
                         Directory.CreateDirectory(folder);
                     }
-                    string dir = Path.Combine(folder, name);
-                    if (System.IO.File.Exists(dir))
+                    string copyPath = Path.Combine(folder, name);
+                    if (System.IO.File.Exists(copyPath))
                     {
-                        return Json(new { data = 0, message = "Đã tồn tại tập tin cùng tên", isExist = true, path = dir, name = name, category = category }, JsonRequestBehavior.AllowGet);
+                        return Json(new { data = 0, message = "Đã tồn tại tập tin cùng tên", isExist = true, path = copyPath, name = name, category = category }, JsonRequestBehavior.AllowGet);
                     }
                     using (FileStream SourceStream = System.IO.File.Open(existingFile, FileMode.Open))
                     {
@@ -278,7 +278,7 @@ namespace TELRANOR.Web.Controllers.Category
                             await SourceStream.CopyToAsync(DestinationStream);
                         }
                     }
-                    Process.Start(dir ?? "");
+                    Process.Start(copyPath ?? "");
                     return Json(new { data = 0, message = "Thao tác thành công", isExist = false }, JsonRequestBehavior.AllowGet);
                 }
                 return Json(new { data = -1, message = "Chưa tìm thấy tập tin này" }, JsonRequestBehavior.AllowGet);
@@ -305,7 +305,7 @@ namespace TELRANOR.Web.Controllers.Category
                 }
                 nameRoot = Path.GetFileName(nameRoot);
                 string existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[categoryRoot] + "/"), nameRoot);
-                if (categoryRoot == 2)
+                if (categoryRoot == (int)FunctionHelper.Category.TeacherPowerpoint)
                 {
                     existingFile = System.IO.Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[categoryRoot] + "/"), nameRoot);
                 }
@@ -321,7 +321,7 @@ namespace TELRANOR.Web.Controllers.Category
                     {
                         Directory.CreateDirectory(folder);
                     }
-                    string dir = Path.Combine(folder, nameRoot);
+                    string copyPath = Path.Combine(folder, nameRoot);
                     using (FileStream SourceStream = System.IO.File.Open(existingFile, FileMode.Open))
                     {
                         using (FileStream DestinationStream = System.IO.File.Create(Path.Combine(folder, nameRoot)))
@@ -329,7 +329,7 @@ namespace TELRANOR.Web.Controllers.Category
                             await SourceStream.CopyToAsync(DestinationStream);
                         }
                     }
-                    Process.Start(dir ?? "");
+                    Process.Start(copyPath ?? "");
                     return Json(new { data = 0, message = "Thao tác thành công" }, JsonRequestBehavior.AllowGet);
                 }
                 return Json(new { data = -1, message = "Chưa tìm thấy tập tin này" }, JsonRequestBehavior.AllowGet);
