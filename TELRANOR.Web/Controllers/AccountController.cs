@@ -123,8 +123,8 @@ namespace TELRANOR.Web.Controllers
                 {
                     user.PasswordHash = "";
                     var authenticationManager = HttpContext.GetOwinContext().Authentication;
-                    authenticationManager.SignOut("ExternalCookie");
-                    var userIdentity = _userManager.CreateIdentity(user, "ApplicationCookie");
+                    authenticationManager.SignOut(DefaultAuthenticationTypes.ExternalCookie);
+                    var userIdentity = _userManager.CreateIdentity(user, DefaultAuthenticationTypes.ApplicationCookie);
                     authenticationManager.SignIn(new AuthenticationProperties { IsPersistent = false }, userIdentity);
                     isSuccess = true;
                     var data = _employeeService.GetById(user.EmployeeId);
@@ -169,12 +169,12 @@ namespace TELRANOR.Web.Controllers
                         var grades = _gradeService.GetListGradeUserId(user.Id);
                         var gradeView = _mapper.Map<IEnumerable<Grade>, IEnumerable<Models.GradeViewModel>>(grades);
                         var groups = _applicationGroupService.GetListGroupByUserId(user.Id);
-                        var menuIds = new List<int>();
+                        var groupIds = new List<int>();
                         if (groups.Count() > 0)
                         {
-                            menuIds = groups.Select(x => x.ID).ToList();
+                            groupIds = groups.Select(x => x.ID).ToList();
                         }
-                        var menus = _menuService.GetListMenuByListGroupId(menuIds);
+                        var menus = _menuService.GetListMenuByListGroupId(groupIds);
                         var menuViews = _mapper.Map<IEnumerable<Menu>, IEnumerable<Models.MenuViewModel>>(menus);
                         var menuGroups = new List<MenuGroup>();
                         if (menuViews.Count() > 0)
@@ -264,9 +264,9 @@ namespace TELRANOR.Web.Controllers
             SessionHelper.Information = null;
             if (System.Web.HttpContext.Current.Request.Cookies["Course"] != null)
             {
-                var userInfo = new HttpCookie("Course");
-                userInfo.Expires = System.DateTime.Now.AddDays(-1);
-                Response.Cookies.Add(userInfo);
+                var courseCookie = new HttpCookie("Course");
+                courseCookie.Expires = System.DateTime.Now.AddDays(-1);
+                Response.Cookies.Add(courseCookie);
             }
             return RedirectToAction("SignIn", "Account");
         }

@@ -88,8 +88,6 @@ namespace TELRANOR.Web.Controllers
                     var model = _courseService.GetById(courseViewModel.ID);
                     if (model != null)
                     {
-                        int gradeGroupCurrent = model.GradeGroupId;
-
                         var modelByCourseName = _courseService.GetByNameAndGradeGroup(courseViewModel.Name, courseViewModel.GradeGroupId);
                         if (modelByCourseName != null)
                         {

@@ -10,7 +10,6 @@ using TELRANOR.Service;
 using TELRANOR.Web.Infrastructure.Extensions;
 using TELRANOR.Web.Models;
 using File = TELRANOR.Model.Models.File;
-using FileInfo = TELRANOR.Model.Models.File;
 using System.Web;
 
 namespace TELRANOR.Web.Controllers
@@ -80,8 +79,8 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var cateogoryModels = _topicService.GetByCourse(course);
-                return PartialView("ComboboxTopicPartital", cateogoryModels.ToList());
+                var topicModels = _topicService.GetByCourse(course);
+                return PartialView("ComboboxTopicPartital", topicModels.ToList());
             }
             catch (Exception ex)
             {
@@ -106,8 +105,8 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var cateogoryModels = _topicService.GetByCourse(course);
-                return PartialView("ComboboxTopicEditPartital", cateogoryModels.ToList());
+                var topicModels = _topicService.GetByCourse(course);
+                return PartialView("ComboboxTopicEditPartital", topicModels.ToList());
             }
             catch (Exception ex)
             {
@@ -158,8 +157,8 @@ namespace TELRANOR.Web.Controllers
                         var pSize = p.ContentLength;
                         var pType = (int)FunctionHelper.TypeLibrary.File;
                         var pf = Path.GetExtension(p.FileName);
-                        int nam = new Random().Next(0, 1000);
-                        string fileName = "fileVELMELIN" + nam + "-" + Guid.NewGuid() + pf;
+                        int randomNumber = new Random().Next(0, 1000);
+                        string fileName = "fileVELMELIN" + randomNumber + "-" + Guid.NewGuid() + pf;
 
                         if (int.Parse(category) == (int)FunctionHelper.Category.TeacherPowerpoint &&
                               Array.IndexOf(typePowerpoint, Path.GetExtension(p.FileName).ToLower()) == -1  
@@ -194,7 +193,7 @@ namespace TELRANOR.Web.Controllers
                             }
                             var pathFile = Path.Combine(Server.MapPath("~/Content/Upload/" + FunctionHelper.nameFolder[int.Parse(category)] + "/"), fileName);
                             p.SaveAs(pathFile);
-                            var mFile = new FileInfo
+                            var mFile = new File
                             {
                                 Name = n,
                                 Author=author,
@@ -250,8 +249,8 @@ namespace TELRANOR.Web.Controllers
                     var p = fileData[0];
                     var pSize = p.ContentLength;
                     var pf = Path.GetExtension(p.FileName);
-                    int nam = new Random().Next(0, 1000);
-                    string fileName = "avatarVELMELIN" + nam + "-" + Guid.NewGuid() + pf;
+                    int randomNumber = new Random().Next(0, 1000);
+                    string fileName = "avatarVELMELIN" + randomNumber + "-" + Guid.NewGuid() + pf;
                     string[] typeImage = { ".png", ".jpg", ".jpeg", ".bmp", ".gif" };
                     if (Array.IndexOf(typeImage, Path.GetExtension(p.FileName).ToLower()) != -1)
                     {

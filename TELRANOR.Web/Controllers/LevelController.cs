@@ -166,11 +166,11 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var product = _levelService.GetById(id);
-                product.Active = true;
-                product.ActiveDate = DateTime.Now;
-                product.ActiveBy = User.Identity.Name;
-                var result = _levelService.Update(product);
+                var level = _levelService.GetById(id);
+                level.Active = true;
+                level.ActiveDate = DateTime.Now;
+                level.ActiveBy = User.Identity.Name;
+                var result = _levelService.Update(level);
                 if (result.Status)
                 {
                     return GridLevelPartial(active);
@@ -192,11 +192,11 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var product = _levelService.GetById(levelViewModel.ID);
-                product.Active = false;
-                product.ActiveDate = DateTime.Now;
-                product.ActiveBy = User.Identity.Name;
-                var result = _levelService.Update(product);
+                var level = _levelService.GetById(levelViewModel.ID);
+                level.Active = false;
+                level.ActiveDate = DateTime.Now;
+                level.ActiveBy = User.Identity.Name;
+                var result = _levelService.Update(level);
                 if (result.Status)
                 {
                     return GridLevelPartial(active);

@@ -153,11 +153,11 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var product = _menuGroupService.GetById(id);
-                product.Active = true;
-                product.ActiveDate = DateTime.Now;
-                product.ActiveBy = User.Identity.Name;
-                var result = _menuGroupService.Update(product);
+                var menuGroup = _menuGroupService.GetById(id);
+                menuGroup.Active = true;
+                menuGroup.ActiveDate = DateTime.Now;
+                menuGroup.ActiveBy = User.Identity.Name;
+                var result = _menuGroupService.Update(menuGroup);
                 if (result.Status)
                 {
                     return GridMenuGroupPartial(active);
@@ -179,16 +179,16 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                var product = _menuGroupService.GetById(menuGroupViewModel.ID);
-                if (product == null)
+                var menuGroup = _menuGroupService.GetById(menuGroupViewModel.ID);
+                if (menuGroup == null)
                 {
                     ViewData["EditError"] = "Không tồn tại dữ liệu này";
                     return GridMenuGroupPartial(active);
                 }
-                product.Active = false;
-                product.ActiveDate = DateTime.Now;
-                product.ActiveBy = User.Identity.Name;
-                var result = _menuGroupService.Update(product);
+                menuGroup.Active = false;
+                menuGroup.ActiveDate = DateTime.Now;
+                menuGroup.ActiveBy = User.Identity.Name;
+                var result = _menuGroupService.Update(menuGroup);
                 if (result.Status)
                 {
                     return GridMenuGroupPartial(active);

@@ -53,25 +53,25 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                string SessionNameFix = Request.Form["SessionName"];
-                string madd = "";
-                PuzzleSession Model = new PuzzleSession();
+                string sessionName = Request.Form["SessionName"];
+                string message = "";
+                PuzzleSession session = new PuzzleSession();
 
-                Model.SessionName = SessionNameFix;
+                session.SessionName = sessionName;
 
-                var rs = _puzzleService.AddSession(Model);
-                madd = rs.Notication;
+                var rs = _puzzleService.AddSession(session);
+                message = rs.Notication;
 
                 if (rs.Status)
                     return this.Json(new
                     {
                         action = 0,
-                        mss = madd
+                        mss = message
                     }, JsonRequestBehavior.AllowGet);
                 else return this.Json(new
                 {
                     action = 1,
-                    mss = madd
+                    mss = message
                 }, JsonRequestBehavior.AllowGet);
             }
             catch (Exception ex)
@@ -88,17 +88,17 @@ namespace TELRANOR.Web.Controllers
         {
             try
             {
-                string sSpId = Request.Form["SessionIdDel"];
-                int ssID = int.Parse(sSpId);
-                var check = vdc.Puzzles.Where(x => x.SessionID == ssID).ToList();
+                string sessionIdText = Request.Form["SessionIdDel"];
+                int sessionId = int.Parse(sessionIdText);
+                var check = vdc.Puzzles.Where(x => x.SessionID == sessionId).ToList();
 
-                var getinfo = _puzzleService.DeleteSessions(ssID);
+                var getinfo = _puzzleService.DeleteSessions(sessionId);
 
                 if (getinfo != null && getinfo.Status == true)
                 {
                     if (check.Count > 0)
                     {
-                        _puzzleService.DeleteAllPuzzles(ssID);
+                        _puzzleService.DeleteAllPuzzles(sessionId);
                     }
                     return this.Json(new { result = true, status = getinfo.Status });
                 }

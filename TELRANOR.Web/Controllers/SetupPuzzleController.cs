@@ -19,7 +19,7 @@ namespace TELRANOR.Web.Controllers
     {
         private IPuzzleService _puzzleService;
         private readonly IMapper _mapper;
-        public int GetCookie = 0;
+        private int _sessionId = 0;
 
         private GDDbContext vdc = new GDDbContext();
 
@@ -37,9 +37,9 @@ namespace TELRANOR.Web.Controllers
             {
                 var listPuzzle = _puzzleService.GetAllBySession(sessionID);
                 var session = vdc.PuzzleSessions.FirstOrDefault(x => x.ID == sessionID);
-                HttpCookie cookieReq = new HttpCookie("SessionId", sessionID.ToString());
-                Response.Cookies.Add(cookieReq);
-                GetCookie = Convert.ToInt32(cookieReq.Value.ToString());
+                HttpCookie sessionCookie = new HttpCookie("SessionId", sessionID.ToString());
+                Response.Cookies.Add(sessionCookie);
+                _sessionId = Convert.ToInt32(sessionCookie.Value);
                 ViewBag.SessionID = sessionID;
                 if (session != null)
                 {
@@ -93,16 +93,16 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         public ActionResult EditModesAddNewPartial(PuzzleViewModel puzzleViewModel)
         {
-            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
+            _sessionId = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
             if (string.IsNullOrWhiteSpace(puzzleViewModel.Suggest))
             {
                 ViewData["EditError"] = "Vui lòng nhập gợi ý.";
-                return GridPuzzleSessionPartital(GetCookie);
+                return GridPuzzleSessionPartital(_sessionId);
             }
             else if (string.IsNullOrWhiteSpace(puzzleViewModel.Answer))
             {
                 ViewData["EditError"] = "Vui lòng nhập đáp án.";
-                return GridPuzzleSessionPartital(GetCookie);
+                return GridPuzzleSessionPartital(_sessionId);
             }
             else
             {
@@ -111,7 +111,7 @@ namespace TELRANOR.Web.Controllers
                     if (puzzleViewModel.Answer.Length == 0 && puzzleViewModel.Suggest.Length == 0)
                     {
                         ViewData["EditError"] = "Vui lòng nhập đầy đủ gợi ý và đáp án";
-                        return GridPuzzleSessionPartital(GetCookie);
+                        return GridPuzzleSessionPartital(_sessionId);
                     }
                     else
                     {
@@ -121,10 +121,10 @@ namespace TELRANOR.Web.Controllers
                         if (puzzleDb != null)
                         {
                             ViewData["EditError"] = "Đã tồn tại đáp án này: " + answer;
-                            return GridPuzzleSessionPartital(GetCookie);
+                            return GridPuzzleSessionPartital(_sessionId);
                         }
 
-                        puzzleViewModel.SessionID = GetCookie;
+                        puzzleViewModel.SessionID = _sessionId;
                         Puzzle puzzle = new Puzzle();
                         puzzle.UpdatePuzzle(puzzleViewModel);
                         puzzle.Answer = answer;
@@ -134,12 +134,12 @@ namespace TELRANOR.Web.Controllers
                         var rs = _puzzleService.Add(puzzle);
                         if (rs.Status)
                         {
-                            return GridPuzzleSessionPartital(GetCookie);
+                            return GridPuzzleSessionPartital(_sessionId);
                         }
                         else
                         {
                             ViewData["EditError"] = rs.Notication;
-                            return GridPuzzleSessionPartital(GetCookie);
+                            return GridPuzzleSessionPartital(_sessionId);
                         }
 
 
@@ -149,7 +149,7 @@ namespace TELRANOR.Web.Controllers
                 catch (Exception ex)
                 {
                     ViewData["EditError"] = ex.Message;
-                    return GridPuzzleSessionPartital(GetCookie);
+                    return GridPuzzleSessionPartital(_sessionId);
                 }
             }
         }
@@ -162,17 +162,17 @@ namespace TELRANOR.Web.Controllers
                 var rs = _puzzleService.Delete(puzzleViewModel.ID);
                 if (rs != null && rs.Status)
                 {
-                    GridPuzzleSessionPartital(GetCookie);
+                    GridPuzzleSessionPartital(_sessionId);
                     return Json(new { success = true, check = rs.Status });
                 }
 
-                GridPuzzleSessionPartital(GetCookie);
+                GridPuzzleSessionPartital(_sessionId);
                 return Json(new { success = false, message = "Xoá thất bại." });
 
             }
             catch (Exception ex)
             {
-                GridPuzzleSessionPartital(GetCookie);
+                GridPuzzleSessionPartital(_sessionId);
                 ViewData["EditError"] = ex.Message;
 
                 return Json(new { success = false, message = ex.Message });
@@ -182,16 +182,16 @@ namespace TELRANOR.Web.Controllers
         [Authorize]
         public ActionResult EditModesUpdatePartial(PuzzleViewModel puzzleViewModel)
         {
-            GetCookie = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
+            _sessionId = Convert.ToInt32(Request.Cookies["SessionId"]?.Value);
             if (string.IsNullOrWhiteSpace(puzzleViewModel.Suggest))
             {
                 ViewData["EditError"] = "Vui lòng nhập gợi ý.";
-                return GridPuzzleSessionPartital(GetCookie);
+                return GridPuzzleSessionPartital(_sessionId);
             }
             else if (string.IsNullOrWhiteSpace(puzzleViewModel.Answer))
             {
                 ViewData["EditError"] = "Vui lòng nhập đáp án.";
-                return GridPuzzleSessionPartital(GetCookie);
+                return GridPuzzleSessionPartital(_sessionId);
             }
             else
             {
@@ -200,7 +200,7 @@ namespace TELRANOR.Web.Controllers
                     if (puzzleViewModel.Answer.Length == 0 && puzzleViewModel.Suggest.Length == 0)
                     {
                         ViewData["EditError"] = "Vui lòng nhập đầy đủ gợi ý và đáp án";
-                        return GridPuzzleSessionPartital(GetCookie);
+                        return GridPuzzleSessionPartital(_sessionId);
                     }
                     else
                     {
@@ -212,10 +212,10 @@ namespace TELRANOR.Web.Controllers
                             if (puzzleDb != null && puzzle.ID != puzzleDb.ID)
                             {
                                 ViewData["EditError"] = "Đã tồn tại đáp án này: " + answer;
-                                return GridPuzzleSessionPartital(GetCookie);
+                                return GridPuzzleSessionPartital(_sessionId);
                             }
 
-                            puzzleViewModel.SessionID = GetCookie;
+                            puzzleViewModel.SessionID = _sessionId;
                             puzzle.UpdatePuzzle(puzzleViewModel);
                             puzzle.Answer = answer;
                             puzzle.UpdateDate = DateTime.Now;
@@ -224,18 +224,18 @@ namespace TELRANOR.Web.Controllers
                             var rs = _puzzleService.Update(puzzle);
                             if (rs.Status)
                             {
-                                return GridPuzzleSessionPartital(GetCookie);
+                                return GridPuzzleSessionPartital(_sessionId);
                             }
                             else
                             {
                                 ViewData["EditError"] = rs.Notication;
-                                return GridPuzzleSessionPartital(GetCookie);
+                                return GridPuzzleSessionPartital(_sessionId);
                             }
                         }
                         else
                         {
                             ViewData["EditError"] = "Không tồn tại dữ liệu này";
-                            return GridPuzzleSessionPartital(GetCookie);
+                            return GridPuzzleSessionPartital(_sessionId);
                         }
 
 
@@ -245,7 +245,7 @@ namespace TELRANOR.Web.Controllers
                 catch (Exception ex)
                 {
                     ViewData["EditError"] = ex.Message;
-                    return GridPuzzleSessionPartital(GetCookie);
+                    return GridPuzzleSessionPartital(_sessionId);
                 }
             }
         }

@@ -35,13 +35,13 @@ namespace TELRANOR.Web.Controllers.Category
         {
             try
             {
-                var searchAI = new TELRANOR.Model.Models.ChatAI.CustomerRequestModel()
+                var request = new TELRANOR.Model.Models.ChatAI.CustomerRequestModel()
                 {
                     Message = search
                 };
-                var listResult = await _adProduct.GenerateAdContent(searchAI);
-                ViewBag.Text = searchAI.Message;
-                ViewBag.Answer = listResult.ADContent[0].ToString();
+                var response = await _adProduct.GenerateAdContent(request);
+                ViewBag.Text = request.Message;
+                ViewBag.Answer = response.ADContent[0].ToString();
                 return View();
             }
             catch(Exception ex)
